@@ -1,0 +1,9 @@
+namespace PrivaVex.Gameplay
+{
+    public enum SceneStateId
+    {
+        Museum,
+        LabyrinthCorner,
+        LabyrinthCenter
+    }
+}

@@ -1,0 +1,8 @@
+namespace PrivaVex.Managers
+{
+    [System.Serializable]
+    public struct Link
+    {
+        public string link;
+    }
+}

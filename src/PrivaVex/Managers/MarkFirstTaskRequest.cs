@@ -1,0 +1,12 @@
+namespace PrivaVex.Managers
+{
+    /// <summary>
+    /// Field names are in snake_case, presumably to match the keys expected when the request is
+    /// serialised.
+    /// </summary>
+    public struct MarkFirstTaskRequest
+    {
+        public string session_id;
+        public int firstTask;
+    }
+}

@@ -1,0 +1,9 @@
+namespace PrivaVex.Minigames.elbetia.Labyrinth
+{
+    /// <summary>
+    /// Empty class with no members.
+    /// </summary>
+    public class LabyrinthTextArea
+    {
+    }
+}

@@ -1,0 +1,7 @@
+using PrivaVex.Minigames;
+using UnityEngine;
+
+[CreateAssetMenu(menuName = "Minigames/SortMinigameData", fileName = "SortMinigameData")]
+public class SortMinigameData : DragDropData
+{
+}
