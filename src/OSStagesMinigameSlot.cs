@@ -33,15 +33,15 @@ public enum SlotType
 /// </summary>
 public class OSStagesMinigameSlot : DragDropSlot
 {
-    private OSStagesMinigame _manager;
+    private OsStagesMinigame _manager;
     [SerializeField] internal Image objImage;
     [SerializeField] internal TextMeshProUGUI objText;
 
-    public void Init(OSStagesMinigame manager, int id, Sprite image, Color color, string text,
+    public void Init(OsStagesMinigame manager, int id, Sprite image, Color color, string text,
         OSStagesMinigameSpawn initSpawn)
     {
         dragDropManager = manager;
-        _manager = (OSStagesMinigame)dragDropManager;
+        _manager = (OsStagesMinigame)dragDropManager;
 
         slotId = id;
 

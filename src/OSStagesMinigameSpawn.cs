@@ -8,19 +8,19 @@ using UnityEngine.UI;
 /// </summary>
 public class OSStagesMinigameSpawn : DragDropSpawn
 {
-    private OSStagesMinigame _osStagesMinigameManager;
+    private OsStagesMinigame _osStagesMinigameManager;
 
     internal override void Init(DragDropManager manager, int spawnId)
     {
-        _osStagesMinigameManager = (OSStagesMinigame) manager;
+        _osStagesMinigameManager = (OsStagesMinigame) manager;
 
         // The piece is created before base.Init so the base sees insertedPiece already set.
-        SpawnPiece(_osStagesMinigameManager._osStagesData, spawnId);
+        SpawnPiece(_osStagesMinigameManager._stagesData, spawnId);
 
         base.Init(manager, spawnId);
     }
 
-    internal void SpawnPiece(OSStagesMinigameData data, int id)
+    internal void SpawnPiece(OsStagesMinigameData data, int id)
     {
         var piece = Instantiate(data.PiecePrefab, pieceParent);
         var pieceComp = piece.GetComponent<OSStagesMinigameSlot>();

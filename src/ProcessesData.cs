@@ -1,6 +1,5 @@
 using PrivaVex.Data;
 using PrivaVex.Minigames;
-using PrivaVex.Minigames.GlosaryClasses;
 using PrivaVex.Minigames.QuizBase;
 using System.Collections.Generic;
 using UnityEngine;

@@ -31,6 +31,9 @@ namespace PrivaVex
         AndroidBuild,
         
         //8 Для версии ios
-        IOSBuild
+        IOSBuild,
+
+        //9 Билд для платформы уроков: сессия берётся из адреса страницы
+        Normal
     }
 }

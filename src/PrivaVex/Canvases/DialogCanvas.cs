@@ -115,9 +115,13 @@ namespace PrivaVex.Canvases
                 }
             }
         }
+        /// <summary>
+        /// Ends an open dialog run the way its last line would.
+        /// </summary>
         internal void StopDialogs()
         {
-            
+            if (_dialogActive)
+                dialogWindow.Writer.WriterEndAllDialogsEvent.Invoke();
         }
 
         /// <summary>

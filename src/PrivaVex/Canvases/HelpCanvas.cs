@@ -249,6 +249,18 @@ namespace PrivaVex.Canvases
         
         
         /// <summary>
+        /// Puts a minigame's helper character on the canvas in place of the previous one, then
+        /// shows the canvas.
+        /// </summary>
+        internal void Show(GameObject helperCharacterPrefab)
+        {
+            if (currentCharacter != null)
+                Destroy(currentCharacter.gameObject);
+            currentCharacter = Instantiate(helperCharacterPrefab, characterParent).GetComponent<HelperCharacter>();
+            Show(() => { });
+        }
+
+        /// <summary>
         /// The helper button appears only after the canvas's own appear clip finishes.
         /// </summary>
         internal override void Show(Action onComplete)

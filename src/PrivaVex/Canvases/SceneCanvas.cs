@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using TALVITOR.Canvases;
 using PrivaVex.Data;
 using PrivaVex.Gameplay;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using System.Collections;
-using TALVITOR.Canvases;
 using PrivaVex.Managers;
 using Spine.Unity;
 using UnityEngine;

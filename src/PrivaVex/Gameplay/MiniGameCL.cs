@@ -7,7 +7,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using static PrivaVex.Managers.LogManager;
 
 
 namespace PrivaVex.Gameplay
@@ -78,6 +77,7 @@ namespace PrivaVex.Gameplay
         {
             AssignReferences();
             _data = md;
+            _helpCanvas.Show(md.HelperCharacterPrefab);
             // The tutorial background blocker reuses the sprite of the minigame background image.
             tutorialBgHelperBlocker.sprite = _backgroundAnimation.GetComponent<Image>().sprite;
             _rulesPanelAnimation.Play("RulesPanelDefault");

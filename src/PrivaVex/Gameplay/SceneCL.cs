@@ -6,7 +6,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using static PrivaVex.Managers.LogManager;
 
 namespace PrivaVex.Gameplay
 {
@@ -93,12 +92,26 @@ namespace PrivaVex.Gameplay
             targetObj.position = newPosition;
         }
 
+        /// <summary>
+        /// Moves the target's pivot onto the character standing on the location, then scales the
+        /// target up around it.
+        /// </summary>
         internal void ZoomScene(CharacterData charData, float zoom)
         {
+            SetPivot(target, CharactersController.Instance.GetCharacter(charData).GetLocationCharacterPosition());
+            Zoom(true, zoom);
         }
 
         internal void UnzoomScene()
         {
+            Zoom(false, 1);
+        }
+
+        private void Zoom(bool zoomIn, float zoomAmount)
+        {
+            if (_zoomCoroutine != null)
+                StopCoroutine(_zoomCoroutine);
+            _zoomCoroutine = StartCoroutine(ZoomCoroutine(zoomIn, zoomAmount, () => { }));
         }
 
         /// <summary>

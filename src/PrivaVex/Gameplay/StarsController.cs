@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
-using static PrivaVex.Managers.LogManager;
 
 namespace PrivaVex.Gameplay
 {

@@ -39,6 +39,16 @@ namespace PrivaVex.Managers
 
         private void InitializeGame() => StartCoroutine(ir());
 
+        /// <summary>
+        /// Starts the trainer chosen after the game was ready, as the trainer buttons do.
+        /// </summary>
+        internal override IEnumerator StartManager()
+        {
+            yield return base.StartManager();
+            SetFungusVariable("SelectedClass", CoreCL.Instance.selectedClass.ToString());
+            SendFungusMessage("LoadGame");
+        }
+
         public void LoadScene(SceneData data, Action onComplete) =>
             _canvasManager.CreateScene(data, onComplete);
 

@@ -4,6 +4,7 @@ namespace PrivaVex.Managers
     /// Field names are in snake_case, presumably to match the keys expected when the request is
     /// serialised.
     /// </summary>
+    [System.Serializable]
     public struct MarkFirstTaskRequest
     {
         public string session_id;

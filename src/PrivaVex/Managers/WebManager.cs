@@ -198,6 +198,11 @@ namespace PrivaVex.Managers
 
         private void GetSessionIdFromUrl()
         {
+            var query = Application.absoluteURL.Split('?');
+            if (query.Length < 2) return;
+            foreach (var pair in query[1].Split('&', '#'))
+                if (pair.StartsWith(SESSION_ID_PARAM + "="))
+                    SessionID = Uri.UnescapeDataString(pair.Substring(SESSION_ID_PARAM.Length + 1));
         }
 
         public void OpenHelpButton()
@@ -212,6 +217,7 @@ namespace PrivaVex.Managers
 
         void GoToCertificate(string url)
         {
+            Application.OpenURL(url);
         }
     }
 

@@ -10,7 +10,7 @@ namespace PrivaVex.Minigames.elbetia
     public class CommandImage : MonoBehaviour
     {
         [SerializeField] 
-        private Direction _direction;
-        public Direction Direction => _direction;
+        private global::Direction _direction;
+        public global::Direction Direction => _direction;
     }
 }

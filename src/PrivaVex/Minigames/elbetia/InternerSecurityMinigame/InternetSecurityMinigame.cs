@@ -1,4 +1,5 @@
 using System;
+using Assets.FroggyHop.Scripts.Minigames;
 using System.Collections;
 using System.Collections.Generic;
 using PrivaVex.Data;

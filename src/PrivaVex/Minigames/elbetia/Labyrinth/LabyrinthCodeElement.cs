@@ -7,6 +7,8 @@ using UnityEngine.UI.Extensions;
 
 namespace PrivaVex.Minigames.elbetia.Labyrinth
 {
+    using Direction = global::Direction;
+
     /// <summary>
     /// A draggable maze command block holding one direction and a step count from 1 to _maxSteps.
     /// </summary>

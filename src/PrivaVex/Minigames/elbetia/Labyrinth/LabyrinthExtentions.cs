@@ -3,6 +3,8 @@ using System.Collections.Generic;
 
 namespace PrivaVex.Minigames.elbetia.Labyrinth
 {
+    using Direction = global::Direction;
+
     /// <summary>
     /// Extension helpers that turn labyrinth directions and commands into display text or flat
     /// per-step lists.

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using PrivaVex.Data;
 using PrivaVex.Gameplay;
-using PrivaVex.Minigames.elbetia.Labyrinth.Data;
-using Minigames.elbetia.Labyrinth;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -13,6 +11,8 @@ using UnityEngine.UI.Extensions;
 
 namespace PrivaVex.Minigames.elbetia.Labyrinth
 {
+    using Direction = global::Direction;
+
     /// <summary>
     /// Drives one labyrinth round: builds the cell grid, turns button clicks into command elements,
     /// checks the command list and shows hints or the right route depending on the attempt count.

@@ -3,12 +3,13 @@ using System.Collections;
 using System.Collections.Generic;
 using PrivaVex.Gameplay;
 using PrivaVex.Managers;
-using Minigames.elbetia.Labyrinth;
 using UnityEngine;
 using UnityEngine.UI;
 
 namespace PrivaVex.Minigames.elbetia.Labyrinth
 {
+    using Direction = global::Direction;
+
     /// <summary>
     /// Moves the character step by step along a command list, drawing its trail, and reports
     /// success only for a Do issued on the finish cell as the last step.

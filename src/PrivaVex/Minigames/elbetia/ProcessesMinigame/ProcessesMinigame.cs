@@ -2,8 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
-using PrivaVex.HUD;
-using PrivaVex.UserLogic;
 using PrivaVex.Minigames.QuizBase;
 using PrivaVex.Minigames.elbetia.ProcessesProperties;
 using TMPro;

@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using PrivaVex.HUD;
-using PrivaVex.UserLogic;
 using PrivaVex.Minigames.QuizBase;
 using TMPro;
 using UnityEngine;
