@@ -82,6 +82,13 @@ namespace Example
         private GameObject Named(Transform parent, string name, params Type[] components) =>
             Objects[name] = Child(parent, name, components);
 
+        private Button NamedButton(Transform parent, string name)
+        {
+            var button = Button(parent, name);
+            Objects[name] = button.gameObject;
+            return button;
+        }
+
         public static MainScene Build(TrainerNames trainer = TrainerNames.junior, BuildType buildType = BuildType.AlmerenInternalBuild)
         {
             var scene = new MainScene();
@@ -202,7 +209,7 @@ namespace Example
                 .Set("nameTextGO", nameText).Set("storyText", storyText.GetComponent<SuperTextMesh>())
                 .Set("titlePosLeft", new Vector3(-500, 150)).Set("titlePosRight", new Vector3(500, 150))
                 .Set("_characterBackImage", Named(window.transform, "CharacterBack", typeof(Image)).GetComponent<Image>())
-                .Set("_goToPrevDialogButton", Button(window.transform, "BackButton"));
+                .Set("_goToPrevDialogButton", NamedButton(window.transform, "BackButton"));
         }
 
         private void BuildHelpCanvas(Transform parent)
@@ -210,14 +217,14 @@ namespace Example
             HelpCanvas = Canvas<HelpCanvas>(parent, "HelpCanvas");
             var t = HelpCanvas.transform;
             var textPanel = Named(t, "HelpTextPanel");
-            HelpCanvas.Set("helperButton", Button(t, "HelperButton"))
+            HelpCanvas.Set("helperButton", NamedButton(t, "HelperButton"))
                 .Set("_circle", (RectTransform)Named(t, "Circle").transform)
                 .Set("helpDialogAnimation", Clips(Named(t, "HelpDialog"), "HelperAppear", "HelperDisappear", "HelperTalk", "HelperStopTalk"))
                 .Set("wholeCanvasAnimation", Clips(Named(t, "Whole"), "HelperShowCircle", "HelperHideCircle"))
                 .Set("characterParent", Named(t, "CharacterParent").transform)
                 .Set("helpText", Named(textPanel.transform, "HelpText", typeof(SuperTextMesh)).GetComponent<SuperTextMesh>())
-                .Set("blockerButton", Button(t, "Blocker"))
-                .Set("skipTutorialButton", Button(t, "SkipTutorial"))
+                .Set("blockerButton", NamedButton(t, "Blocker"))
+                .Set("skipTutorialButton", NamedButton(t, "SkipTutorial"))
                 .Set("handObject", Named(t, "Hand"))
                 .Set("tutorialScreenshot", Named(t, "TutorialScreenshot", typeof(Image)).GetComponent<Image>())
                 .Set("helpTextPanel", (RectTransform)textPanel.transform);
@@ -231,15 +238,15 @@ namespace Example
             secretMenu.SetActive(false);
             var buttons = Named(secretMenu.transform, "SecretMenuButtons").transform;
             Child(Button(buttons, "BlockButtonTemplate").transform, "Text", typeof(TextMeshProUGUI));
-            Settings.Set("settingsButton", new[] { Button(t, "SettingsButton") })
+            Settings.Set("settingsButton", new[] { NamedButton(t, "SettingsButton") })
                 .Set("_animation", Clips(Named(t, "Menu"), "SettingsOpen", "SettingsClose"))
                 .Set("openAnimation", "SettingsOpen").Set("closeAnimation", "SettingsClose")
-                .Set("restartButton", Button(t, "RestartButton"))
-                .Set("helpButton", Button(t, "HelpButton"))
-                .Set("helpDialogButton", Button(t, "HelpDialogButton"))
+                .Set("restartButton", NamedButton(t, "RestartButton"))
+                .Set("helpButton", NamedButton(t, "HelpButton"))
+                .Set("helpDialogButton", NamedButton(t, "HelpDialogButton"))
                 .Set("_source", Music)
                 .Set("_slider", Named(t, "VolumeSlider", typeof(Slider)).GetComponent<Slider>())
-                .Set("_secretMenuButton", Button(t, "SecretMenuButton"))
+                .Set("_secretMenuButton", NamedButton(t, "SecretMenuButton"))
                 .Set("_secretMenu", secretMenu)
                 .Set("_secretMenuButtonsParent", buttons);
         }
@@ -254,8 +261,8 @@ namespace Example
             var button = prefab.AddComponent<Image>().gameObject.AddComponent<Button>();
             prefab.AddComponent<StartBlockButton>().Set("_button", button).Set("_buttonText", label.GetComponent<TextMeshProUGUI>());
             DebugCanvas = go.AddComponent<DebugCanvasManager>()
-                .Set("_openPanelButton", Button(go.transform, "OpenDebugPanel"))
-                .Set("_closePanelButton", Button(panel.transform, "CloseDebugPanel"))
+                .Set("_openPanelButton", NamedButton(go.transform, "OpenDebugPanel"))
+                .Set("_closePanelButton", NamedButton(panel.transform, "CloseDebugPanel"))
                 .Set("_debugPanel", panel)
                 .Set("_buttonPrefab", prefab.GetComponent<StartBlockButton>())
                 .Set("_buttonsContainer", Named(panel.transform, "DebugButtons").transform);
@@ -280,7 +287,8 @@ namespace Example
         public static GameObject BuildMuseum()
         {
             var prefab = Host.MakePrefab(new GameObject("Museum", typeof(RectTransform)));
-            var target = Stretched(prefab.transform, "Target");
+            var target = Child(prefab.transform, "Target");
+            ((RectTransform)prefab.transform).sizeDelta = ((RectTransform)target.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
             var states = Enumerable.Range(0, 2).Select(id => Stretched(target.transform, $"State{id}", typeof(CanvasGroup))
                 .AddComponent<SceneStateHolder>().Set("_sceneStateData", new SceneStateData { SceneType = SceneStateId.Museum, StateId = id }))
                 .ToList();
