@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Linq;
 using Example;
 using Fungus;
@@ -71,6 +73,11 @@ namespace Game.Tests
                     .Set("commandList", new List<Command> { flowchart.AddComponent<Mark>().Set("label", block) });
 
             Game = Prefab.AddComponent<TGame>();
+            var debugButtons = typeof(MinigameCl).GetNestedType("DebugButtons", BindingFlags.NonPublic);
+            var buttons = Activator.CreateInstance(debugButtons);
+            foreach (var field in new[] { "losePointButton", "correctButton", "endGameButton" })
+                debugButtons.GetField(field).SetValue(buttons, Button(t, field));
+            Game.Set("_debugButtons", buttons);
             Data = Asset<TData>(name).Set("objectName", name).Set("objectPrefab", Prefab)
                 .Set("helperCharacterPrefab", Helper())
                 .Set("_errorPointsLose", 1f)
@@ -80,6 +87,8 @@ namespace Game.Tests
                 })
                 .Set("_helperText", new List<MinigameHelps> { new MinigameHelps { stageHelps = new List<string> { "Hint 1", "Hint 2" } } });
         }
+
+        public static Button Part(MinigameCl game, string name) => game.GetComponentsInChildren<Button>(true).First(b => b.name == name);
 
         public Block Block(string name) => Prefab.GetComponentsInChildren<Block>(true).First(b => b.BlockName == name);
 

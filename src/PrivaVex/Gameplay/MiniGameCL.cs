@@ -77,6 +77,7 @@ namespace PrivaVex.Gameplay
         {
             AssignReferences();
             _data = md;
+            _gameTime = md.TimeLimit;
             _helpCanvas.Show(md.HelperCharacterPrefab);
             // The tutorial background blocker reuses the sprite of the minigame background image.
             tutorialBgHelperBlocker.sprite = _backgroundAnimation.GetComponent<Image>().sprite;
@@ -400,7 +401,7 @@ namespace PrivaVex.Gameplay
         /// <summary>
         /// Callers get the index before it is raised, so with 3 helps the callbacks see 0, 1, 2, 0
         /// and so on. HelperText needs an entry for _currentStage. The rules button stays locked
-        /// until OnHelpEnd.
+        /// until OnHelpEnd. A click on the help canvas's blocker ends the help with onComplete.
         /// </summary>
         public virtual void ShowHelp(Action<int> onStartHelp = null, Action onComplete = null)
         {
@@ -409,6 +410,13 @@ namespace PrivaVex.Gameplay
             if (helpAttempts >= _data.HelperText[_currentStage].stageHelps.Count) helpAttempts = 0;
             _rulesPanelButton.interactable = false;
             _raycastBlocker.raycastTarget = true;
+            _helpCanvas.OnBlockerClicked += EndHelp;
+
+            void EndHelp()
+            {
+                _helpCanvas.OnBlockerClicked -= EndHelp;
+                onComplete?.Invoke();
+            }
         }
 
         public virtual void OnHelpEnd()
