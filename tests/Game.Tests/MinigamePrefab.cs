@@ -104,12 +104,17 @@ namespace Game.Tests
             return prefab;
         }
 
-        /// <summary>Loads the minigame from a block of the main flowchart, starts it and waits for its end.</summary>
-        public TGame Load(MainScene scene, string block = "Play")
+        /// <summary>
+        /// Loads the minigame from a block of the main flowchart, starts it (with the start command,
+        /// or else by its start dialog alone) and waits for its end.
+        /// </summary>
+        public TGame Load(MainScene scene, string block = "Play", bool startCommand = true)
         {
-            scene.AddBlock(block, block, scene.Command<LoadMinigameCommand>().Set("data", Data),
-                scene.Command<StartCurrentMinigameCommand>(), scene.Command<WaitForMinigameEndCommand>(),
-                scene.Command<Mark>().Set("label", block + " ended"));
+            var commands = new List<Command> { scene.Command<LoadMinigameCommand>().Set("data", Data) };
+            if (startCommand) commands.Add(scene.Command<StartCurrentMinigameCommand>());
+            commands.Add(scene.Command<WaitForMinigameEndCommand>());
+            commands.Add(scene.Command<Mark>().Set("label", block + " ended"));
+            scene.AddBlock(block, block, commands.ToArray());
             scene.GameManager.SendFungusMessage(block);
             Host.RunUntil(() => scene.Flowchart.FindBlock(block).ActiveCommand is WaitForMinigameEndCommand);
             return (TGame)scene.MinigameCanvas.CurrentMinigame;
