@@ -68,22 +68,16 @@ namespace Game.Tests
         {
             var scene = Boot();
             var game = _minigame.Load(scene, startCommand: false);
-            var spawnOfRed = Piece(game, 0)._initialSpawnSlot.transform;
             Drag(Piece(game, 0), Target(game, 1));
             Drag(Piece(game, 1), Target(game, 0));
-            Click(Check(game));
-            Host.Run(2);
-            Assert.Equal(new[] { "StartMgBlock", "ErrorInMgBlock" }, Mark.Marks);
-            Assert.Same(spawnOfRed, Piece(game, 0).transform.parent);
+            CheckFails(game, Check(game));
             Assert.Null(Target(game, 1).InsertedPiece);
             Assert.Equal(Color.black, Block(game));
 
             Drag(Piece(game, 0), Target(game, 1));
             Assert.Equal(Color.red, Target(game, 1).transform.Find("Outline").GetComponent<Image>().color);
             Drag(Piece(game, 1), Target(game, 0));
-            Click(Check(game));
-            Assert.True(Host.RunUntil(() => Mark.Marks.Contains("CompleteMgBlock"), 8));
-            Assert.Equal(new[] { "StartMgBlock", "ErrorInMgBlock", "FailMgBlock", "CompleteMgBlock" }, Mark.Marks);
+            CheckFailsAndReplays(Check(game));
             Assert.Same(Piece(game, 0), Target(game, 0).InsertedPiece);
             Assert.Same(Piece(game, 1), Target(game, 1).InsertedPiece);
         }

@@ -1,5 +1,6 @@
 using System.Linq;
 using PrivaVex.Minigames;
+using Xunit;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -65,6 +66,23 @@ namespace Game.Tests
             piece.OnPointerUp(Pointer(to));
             Input.SetMouse(to, false);
             Host.Run(0.6f);
+        }
+
+        /// <summary>A wrong check: the error block runs and every piece is back at its spawn.</summary>
+        public static void CheckFails(DragDropManager game, Button check)
+        {
+            check.OnPointerClick(new PointerEventData(null));
+            Host.Run(2);
+            Assert.Equal(new[] { "StartMgBlock", "ErrorInMgBlock" }, Mark.Marks);
+            Assert.All(game._pieces, p => Assert.Same(p._initialSpawnSlot.transform, p.transform.parent));
+        }
+
+        /// <summary>A wrong check at the last attempt: the fail block, the right answers put in place, the end.</summary>
+        public static void CheckFailsAndReplays(Button check)
+        {
+            check.OnPointerClick(new PointerEventData(null));
+            Assert.True(Host.RunUntil(() => Mark.Marks.Contains("CompleteMgBlock"), 10));
+            Assert.Equal(new[] { "StartMgBlock", "ErrorInMgBlock", "FailMgBlock", "CompleteMgBlock" }, Mark.Marks);
         }
 
         /// <summary>Waits for the win screen to take clicks, then continues.</summary>

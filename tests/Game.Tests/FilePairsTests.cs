@@ -67,19 +67,14 @@ namespace Game.Tests
             Assert.Same(big._initialSpawnSlot.transform, big.transform.parent);
 
             for (int i = 0; i < 4; i++) Drag(Pieces(game, i % 2 * 2)[i / 2], Target(game, i));
-            Click(Check(game));
-            Host.Run(2);
-            Assert.Equal(new[] { "StartMgBlock", "ErrorInMgBlock" }, Mark.Marks);
-            Assert.All(game._pieces, p => Assert.Same(p._initialSpawnSlot.transform, p.transform.parent));
+            CheckFails(game, Check(game));
 
             Drag(Pieces(game, 0)[0], Target(game, 0));
             Drag(Pieces(game, 2)[0], Target(game, 1));
             Assert.Equal(Color.red, Target(game, 1).transform.Find("Outline").GetComponent<Image>().color);
             Drag(Pieces(game, 0)[1], Target(game, 2));
             Drag(Pieces(game, 2)[1], Target(game, 3));
-            Click(Check(game));
-            Assert.True(Host.RunUntil(() => Mark.Marks.Contains("CompleteMgBlock"), 8));
-            Assert.Equal(new[] { "StartMgBlock", "ErrorInMgBlock", "FailMgBlock", "CompleteMgBlock" }, Mark.Marks);
+            CheckFailsAndReplays(Check(game));
             Assert.Equal(new[] { 0, 0, 2, 2 }, Enumerable.Range(0, 4).Select(i => Target(game, i).InsertedPiece.slotId));
         }
     }

@@ -60,19 +60,14 @@ namespace Game.Tests
             var scene = Boot();
             var game = _minigame.Load(scene, startCommand: false);
             for (int i = 0; i < 3; i++) Drag(Piece(game, (i + 1) % 3), Target(game, i));
-            Click(Check(game));
-            Host.Run(2);
-            Assert.Equal(new[] { "StartMgBlock", "ErrorInMgBlock" }, Mark.Marks);
-            Assert.All(game._pieces, p => Assert.Same(p._initialSpawnSlot.transform, p.transform.parent));
+            CheckFails(game, Check(game));
 
             Drag(Piece(game, 0), Target(game, 0));
             Assert.Equal(Color.green, Target(game, 0).transform.Find("Outline").GetComponent<Image>().color);
             Drag(Piece(game, 2), Target(game, 1));
             Assert.Equal(Color.red, Target(game, 1).transform.Find("Outline").GetComponent<Image>().color);
             Drag(Piece(game, 1), Target(game, 2));
-            Click(Check(game));
-            Assert.True(Host.RunUntil(() => Mark.Marks.Contains("CompleteMgBlock"), 8));
-            Assert.Equal(new[] { "StartMgBlock", "ErrorInMgBlock", "FailMgBlock", "CompleteMgBlock" }, Mark.Marks);
+            CheckFailsAndReplays(Check(game));
             Assert.Equal(new[] { 0, 1, 2 }, Enumerable.Range(0, 3).Select(i => Target(game, i).InsertedPiece.slotId));
         }
 

@@ -75,19 +75,14 @@ namespace Game.Tests
             Drag(Piece(game, 0), Zone(game, 1));
             Drag(Piece(game, 1), Zone(game, 1));
             Drag(Piece(game, 1, 1), Zone(game, 2));
-            Click(Check(game));
-            Host.Run(2);
-            Assert.Equal(new[] { "StartMgBlock", "ErrorInMgBlock" }, Mark.Marks);
-            Assert.All(game._pieces, p => Assert.Same(p._initialSpawnSlot.transform, p.transform.parent));
+            CheckFails(game, Check(game));
             Assert.Equal(new[] { -1, -1 }, Numbers(game, 1));
 
             Drag(Piece(game, 0), Zone(game, 1));
             Drag(Piece(game, 2), Zone(game, 1));
             Assert.Equal(new[] { Color.red, Color.green }, Row(game, 1).Select(t => t.transform.Find("Outline").GetComponent<Image>().color));
             Drag(Piece(game, 2, 1), Zone(game, 2));
-            Click(Check(game));
-            Assert.True(Host.RunUntil(() => Mark.Marks.Contains("CompleteMgBlock"), 10));
-            Assert.Equal(new[] { "StartMgBlock", "ErrorInMgBlock", "FailMgBlock", "CompleteMgBlock" }, Mark.Marks);
+            CheckFailsAndReplays(Check(game));
             Assert.Equal(new[] { 1, 2 }, Numbers(game, 1));
             Assert.Equal(new[] { 1, 2 }, Numbers(game, 2));
         }
