@@ -232,7 +232,6 @@ namespace Fungus
         private bool _typing;
         private Action _onComplete;
 
-        public bool IsWriting => _typing;
         public bool IsWaitingForInput { get; private set; }
 
         // A new line replaces the one being written or waited on.

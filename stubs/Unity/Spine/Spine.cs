@@ -40,9 +40,7 @@ namespace Spine
         internal TrackEntry next;
 
         public AnimationInfo Animation { get; internal set; }
-        public bool Loop { get; internal set; }
         public float TrackTime { get; internal set; }
-        public bool IsComplete => TrackTime >= Animation.Duration;
     }
 
     public class AnimationState
@@ -55,13 +53,14 @@ namespace Spine
         private AnimationInfo Find(string animationName) =>
             _data.FindAnimation(animationName) ?? throw new ArgumentException($"Animation not found: {animationName}");
 
+        // Nothing is drawn, so whether an entry loops changes nothing here.
         public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop) =>
-            _tracks[trackIndex] = new TrackEntry { Animation = Find(animationName), Loop = loop };
+            _tracks[trackIndex] = new TrackEntry { Animation = Find(animationName) };
 
         // A delay of zero or less starts the entry when the one before it ends (plus the delay).
         public TrackEntry AddAnimation(int trackIndex, string animationName, bool loop, float delay)
         {
-            var entry = new TrackEntry { Animation = Find(animationName), Loop = loop };
+            var entry = new TrackEntry { Animation = Find(animationName) };
             if (!_tracks.TryGetValue(trackIndex, out var last)) return _tracks[trackIndex] = entry;
             while (last.next != null) last = last.next;
             entry.delay = delay <= 0 ? last.Animation.Duration + delay : delay;

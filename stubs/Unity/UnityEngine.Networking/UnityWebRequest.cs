@@ -37,16 +37,12 @@ namespace UnityEngine.Networking
         public UnityWebRequest(string url, string method)
         {
             this.url = url;
-            this.method = method;
             _request = new HttpRequestMessage(new HttpMethod(method), Route(url));
         }
 
         public string url { get; }
-        public string method { get; }
         public DownloadHandler downloadHandler { get; set; }
         public UploadHandler uploadHandler { get; set; }
-        public long responseCode { get; private set; }
-        public string error { get; private set; }
 
         public static UnityWebRequest Get(string url) => new UnityWebRequest(url, "GET") { downloadHandler = new DownloadHandlerBuffer() };
 
@@ -69,17 +65,17 @@ namespace UnityEngine.Networking
                     _request.Content.Headers.TryAddWithoutValidation("Content-Type", uploadHandler.contentType);
             }
 
+            // Whatever the status, the body is handed on; a request that gets no answer leaves an
+            // empty body, as a failed request does in Unity.
             try
             {
                 using var response = Client.Send(_request);
-                responseCode = (long)response.StatusCode;
                 var body = response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
                 if (downloadHandler != null) downloadHandler.data = body;
-                if (!response.IsSuccessStatusCode) error = $"HTTP/1.1 {responseCode} {response.ReasonPhrase}";
             }
-            catch (Exception e)
+            catch (HttpRequestException e)
             {
-                error = e.Message;
+                Debug.LogError($"{url}: {e.Message}");
             }
 
             return new UnityWebRequestAsyncOperation();

@@ -38,8 +38,6 @@ namespace UnityEngine.UI
             get => m_RaycastTarget;
             set => m_RaycastTarget = value;
         }
-
-        public RectTransform rectTransform => (RectTransform)transform;
     }
 
     public class MaskableGraphic : Graphic { }

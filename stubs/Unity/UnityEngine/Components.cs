@@ -25,7 +25,7 @@ namespace UnityEngine
         public float length => m_Length;
     }
 
-    public sealed class Animation : Behaviour, IEnumerable
+    public sealed class Animation : Behaviour
     {
         [SerializeField] private List<AnimationClip> m_Clips = new List<AnimationClip>();
         [SerializeField] private AnimationClip m_Clip;
@@ -66,10 +66,6 @@ namespace UnityEngine
             _startTime = Time.time;
             return true;
         }
-
-        public void Stop() => _playing = null;
-
-        public IEnumerator GetEnumerator() => m_Clips.GetEnumerator();
     }
 
     public sealed class AudioClip : Object
@@ -91,7 +87,6 @@ namespace UnityEngine
     public sealed class AudioSource : Behaviour
     {
         [SerializeField] private float m_Volume = 1;
-        [SerializeField] private AudioClip m_Clip;
         private float _playUntil = -1;
 
         /// <summary>Every clip this source started, in order (nothing is heard here).</summary>
@@ -103,19 +98,9 @@ namespace UnityEngine
             set => m_Volume = Mathf.Clamp01(value);
         }
 
-        public AudioClip clip
-        {
-            get => m_Clip;
-            set => m_Clip = value;
-        }
-
         public bool isPlaying => Time.time < _playUntil;
 
-        public void Play() => Start(m_Clip);
-
-        public void PlayOneShot(AudioClip clip) => Start(clip);
-
-        private void Start(AudioClip clip)
+        public void PlayOneShot(AudioClip clip)
         {
             if (clip == null) return;
             PlayedClips.Add(clip);
@@ -204,8 +189,6 @@ namespace UnityEngine
 
             m_Positions[index] = position;
         }
-
-        public Vector3 GetPosition(int index) => m_Positions[index];
     }
 
     public sealed class Shader : Object
@@ -260,11 +243,9 @@ namespace UnityEngine.Rendering
 
 namespace UnityEngine.SceneManagement
 {
-    public static class SceneManager
-    {
-        // The game runs in one scene, opened by the host; no other scene is loaded.
-        public static int sceneCount => 1;
-    }
+    // Imported by two scripts that call nothing from it; the game runs in the one scene the host
+    // opens.
+    public static class SceneManager { }
 }
 
 namespace UnityEngine.SocialPlatforms

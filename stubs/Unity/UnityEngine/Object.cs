@@ -74,7 +74,6 @@ namespace UnityEngine
         private Transform _transform;
 
         public int layer;
-        public string tag = "Untagged";
 
         public GameObject() : this("New Game Object") { }
 
@@ -203,8 +202,6 @@ namespace UnityEngine
             }
         }
 
-        public string tag => gameObject.tag;
-
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
@@ -244,8 +241,6 @@ namespace UnityEngine
 
         // The scripts never schedule a method by name, so there is never anything to cancel.
         public void CancelInvoke(string methodName) { }
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class ScriptableObject : Object

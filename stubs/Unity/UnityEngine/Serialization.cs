@@ -135,7 +135,6 @@ namespace UnityEngine
             {
                 isPrefab = true,
                 layer = source.layer,
-                tag = source.tag,
                 activeSelfValue = source.activeSelfValue,
             };
             map[source] = copy;

@@ -14,7 +14,6 @@ namespace UnityEngine
     public enum LogType
     {
         Error,
-        Assert,
         Warning,
         Log,
         Exception
@@ -93,11 +92,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
-        Tab = 9,
-        Return = 13,
-        Escape = 27,
-        Space = 32
+        Tab = 9
     }
 
     public struct Touch

@@ -33,7 +33,6 @@ namespace UnityEngine
             set => SetParent(value);
         }
 
-        public Transform root => parentValue == null ? this : parentValue.root;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => new List<Transform>(children).GetEnumerator();
@@ -103,12 +102,6 @@ namespace UnityEngine
         {
             get => _localScale;
             set => _localScale = value;
-        }
-
-        public Vector3 localEulerAngles
-        {
-            get => _localRotation.eulerAngles;
-            set => _localRotation = Quaternion.Euler(value.x, value.y, value.z);
         }
 
         public Vector3 position
