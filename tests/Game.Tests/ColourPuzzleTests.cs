@@ -57,10 +57,8 @@ namespace Game.Tests
             Assert.True(Check(game).interactable);
 
             Click(Check(game));
-            ContinueAfterWin(game);
+            Wins(game);
             Assert.Contains("CompleteMgBlock", Mark.Marks);
-            Assert.True(game.gameCompleted);
-            Assert.Empty(Errors());
         }
 
         [Fact]

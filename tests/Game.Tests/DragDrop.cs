@@ -84,13 +84,5 @@ namespace Game.Tests
             Assert.True(Host.RunUntil(() => Mark.Marks.Contains("CompleteMgBlock"), 10));
             Assert.Equal(new[] { "StartMgBlock", "ErrorInMgBlock", "FailMgBlock", "CompleteMgBlock" }, Mark.Marks);
         }
-
-        /// <summary>Waits for the win screen to take clicks, then continues.</summary>
-        public static void ContinueAfterWin(PrivaVex.Gameplay.MinigameCl game)
-        {
-            var window = game.transform.Find("WinLoseWindow");
-            Host.RunUntil(() => window.GetComponent<CanvasGroup>().interactable, 10);
-            window.Find("Continue").GetComponent<Button>().OnPointerClick(new PointerEventData(null));
-        }
     }
 }

@@ -51,9 +51,7 @@ namespace Game.Tests
             Assert.True(Check(game).interactable);
 
             Click(Check(game));
-            ContinueAfterWin(game);
-            Assert.True(game.gameCompleted);
-            Assert.Empty(Errors());
+            Wins(game);
         }
 
         [Fact]

@@ -44,6 +44,16 @@ namespace Game.Tests
             return scene;
         }
 
+        /// <summary>Waits for the win screen to take clicks, continues, and the minigame is completed without errors.</summary>
+        protected static void Wins(PrivaVex.Gameplay.MinigameCl game)
+        {
+            var window = game.transform.Find("WinLoseWindow");
+            Assert.True(Host.RunUntil(() => window.GetComponent<CanvasGroup>().interactable, 10));
+            Click(window.Find("Continue").GetComponent<Button>());
+            Assert.True(game.gameCompleted);
+            Assert.Empty(Errors());
+        }
+
         protected static void Click(Selectable control) => control.OnPointerClick(new PointerEventData(null));
 
         /// <summary>A click of the left mouse button in the next frame, as the dialog input reads it.</summary>

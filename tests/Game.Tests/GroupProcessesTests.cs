@@ -81,9 +81,7 @@ namespace Game.Tests
             Click(Check(game));
             Host.Run(1);
             Assert.Equal(Enumerable.Repeat(Color.green, 4), Lines(game));
-            DragDrop.ContinueAfterWin(game);
-            Assert.True(game.gameCompleted);
-            Assert.Empty(Errors());
+            Wins(game);
         }
 
         [Fact]

@@ -65,8 +65,7 @@ namespace Game.Tests
                 Assert.True(Hit(game, Question(game).EndsWith("Copy") ? "Ctrl+C" : "Ctrl+V", 3));
             }
 
-            DragDrop.ContinueAfterWin(game);
-            Assert.True(game.gameCompleted);
+            Wins(game);
             Assert.Equal("3/3", Hp(game).text);
             Assert.Equal(new[] { "StartMgBlock", "CompleteMgBlock" }, Mark.Marks);
         }

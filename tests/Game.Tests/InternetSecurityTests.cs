@@ -71,9 +71,7 @@ namespace Game.Tests
             Round(game, 2, "Hobby");
             Assert.Equal("Yes", Task(Comment(game)));
             Continue(Comment(game));
-            DragDrop.ContinueAfterWin(game);
-            Assert.True(game.gameCompleted);
-            Assert.Empty(Errors());
+            Wins(game);
         }
 
         [Fact]

@@ -140,8 +140,7 @@ namespace Game.Tests
             Assert.True(Host.RunUntil(() => Mark.Marks.Contains("CompleteMgBlock"), 6));
             Assert.Equal("Cell4", PlayerCell(game).name);
             Assert.Equal(4, game.transform.Find("MainParent/Line").GetComponent<LineRenderer>().positionCount);
-            DragDrop.ContinueAfterWin(game);
-            Assert.True(game.gameCompleted);
+            Wins(game);
         }
 
         [Fact]

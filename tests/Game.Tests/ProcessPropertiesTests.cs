@@ -60,9 +60,7 @@ namespace Game.Tests
             Click(Check(game));
             Host.Run(1);
             Assert.Equal(Color.green, Chain(game));
-            DragDrop.ContinueAfterWin(game);
-            Assert.True(game.gameCompleted);
-            Assert.Empty(Errors());
+            Wins(game);
         }
 
         [Fact]

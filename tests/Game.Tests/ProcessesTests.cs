@@ -70,9 +70,7 @@ namespace Game.Tests
             Click(Check(game));
             Host.Run(1);
             Assert.Equal(new[] { Color.green, Color.green }, Lines(game));
-            DragDrop.ContinueAfterWin(game);
-            Assert.True(game.gameCompleted);
-            Assert.Empty(Errors());
+            Wins(game);
         }
 
         [Fact]

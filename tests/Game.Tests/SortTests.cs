@@ -62,9 +62,7 @@ namespace Game.Tests
             Assert.Equal(new[] { 2, 1 }, Numbers(game, 2));
 
             Click(Check(game));
-            ContinueAfterWin(game);
-            Assert.True(game.gameCompleted);
-            Assert.Empty(Errors());
+            Wins(game);
         }
 
         [Fact]
