@@ -65,7 +65,7 @@ namespace DG.Tweening
         internal Ease ease = Ease.OutQuad;
         internal GameObject link;
         internal TweenCallback onComplete;
-        internal bool killed, started, inSequence;
+        internal bool killed, started;
 
         internal virtual void Begin() { }
         internal abstract void Apply(float progress);
@@ -207,7 +207,6 @@ namespace DG.Tweening
         public static Sequence Append(this Sequence s, Tween t)
         {
             DOTween.Remove(t);
-            t.inSequence = true;
             s.items.Add((s.duration, t));
             s.duration += t.duration;
             return s;

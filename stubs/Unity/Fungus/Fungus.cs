@@ -74,16 +74,12 @@ namespace Fungus
             return ExecuteBlock(block);
         }
 
+        // A block that is already running refuses (Execute says so) and false is returned.
         public bool ExecuteBlock(Block block, int commandIndex = 0, Action onComplete = null)
         {
-            if (block.IsExecuting())
-            {
-                Debug.LogWarning($"{block.BlockName} cannot be called/executed, it is already running.");
-                return false;
-            }
-
+            bool idle = !block.IsExecuting();
             StartCoroutine(block.Execute(commandIndex, onComplete));
-            return true;
+            return idle;
         }
 
         public List<Block> GetExecutingBlocks() => GetComponents<Block>().Where(b => b.IsExecuting()).ToList();

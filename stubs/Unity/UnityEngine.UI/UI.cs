@@ -65,18 +65,14 @@ namespace UnityEngine.UI
         }
 
         // Parent canvas groups can make a control non-interactable or let clicks pass through it.
-        public bool IsInteractable() =>
-            m_Interactable && GetComponentsInParentGroups().All(g => !g.enabled || g.interactable);
-
-        private CanvasGroup[] GetComponentsInParentGroups()
+        protected bool Clickable()
         {
-            var groups = new System.Collections.Generic.List<CanvasGroup>();
-            for (var t = transform; t != null; t = t.parent) groups.AddRange(t.GetComponents<CanvasGroup>());
-            return groups.ToArray();
+            if (!isActiveAndEnabled || !m_Interactable) return false;
+            for (var t = transform; t != null; t = t.parent)
+                if (t.GetComponents<CanvasGroup>().Any(g => g.enabled && (!g.interactable || !g.blocksRaycasts)))
+                    return false;
+            return true;
         }
-
-        protected bool Clickable() =>
-            isActiveAndEnabled && IsInteractable() && GetComponentsInParentGroups().All(g => !g.enabled || g.blocksRaycasts);
 
         public virtual void OnPointerClick(PointerEventData eventData) { }
     }

@@ -3,7 +3,6 @@
 // Camera, Canvas, CanvasGroup, 2D colliders with trigger contacts, LineRenderer, Material,
 // Shader, Sprite.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
