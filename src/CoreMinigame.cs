@@ -54,7 +54,9 @@ public class CoreMinigame : DragDropManager
 
     public override void StartMinigame()
     {
+        var firstStart = !gameStarted;
         base.StartMinigame();
+        if (!firstStart) return;
         _neededSlotsToComplete = _coreMinigameData.PuzzleBaseTargetSlots.Count;
 
         for (int i = 0; i < _coreMinigameData.PuzzleBasePieces.Count; i++)

@@ -34,7 +34,9 @@ public class FileSystemMinigame : DragDropManager
 
     public override void StartMinigame()
     {
+        var firstStart = !gameStarted;
         base.StartMinigame();
+        if (!firstStart) return;
         _neededSlotsToComplete = _fileSystemData.PuzzleBaseTargetSlots.Count;
 
         for (int i = 0; i < _fileSystemData.PuzzleBasePieces.Count; i++)

@@ -84,7 +84,9 @@ public class SortMinigame : DragDropManager
 
     public override void StartMinigame()
     {
+        var firstStart = !gameStarted;
         base.StartMinigame();
+        if (!firstStart) return;
 
         // Counted after Init so that both rows are already filled.
         _neededSlotsToComplete = _targets.Count + _secondTargets.Count;

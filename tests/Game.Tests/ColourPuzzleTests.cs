@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Example;
+using PrivaVex.Data;
 using PrivaVex.Minigames;
 using UnityEngine;
 using UnityEngine.UI;
@@ -62,10 +63,17 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void WrongColoursGoBackThenHintOutlinesAndTheLastAttemptReplaysTheAnswer()
+        public void StartedAgainByTheCommandAndTheTutorialWrongColoursGoBackThenHintOutlinesAndTheLastAttemptReplaysTheAnswer()
         {
+            _minigame.Data._minigameTutorialStagesList.Add(new MinigameTutorialStages(new List<MinigameTutorial> { new MinigameTutorial { ruleText = "Drag", sendMinigameMessage = "" } }));
             var scene = Boot();
-            var game = _minigame.Load(scene, startCommand: false);
+            var game = _minigame.Load(scene);
+            Host.Run(1.6f);
+            Click(scene.Objects["Blocker"].GetComponent<Button>());
+            Host.Run(1);
+            Assert.False(scene.Objects["Blocker"].activeSelf);
+            Assert.Equal(2, game._pieces.Count);
+            Assert.Equal(2, game.GetComponentsInChildren<CoreMinigameSlot>().Length);
             Drag(Piece(game, 0), Target(game, 1));
             Drag(Piece(game, 1), Target(game, 0));
             CheckFails(game, Check(game));
@@ -78,6 +86,8 @@ namespace Game.Tests
             CheckFailsAndReplays(Check(game));
             Assert.Same(Piece(game, 0), Target(game, 0).InsertedPiece);
             Assert.Same(Piece(game, 1), Target(game, 1).InsertedPiece);
+            Wins(game);
+            Assert.True(Host.RunUntil(() => Mark.Marks.Contains("Play ended")));
         }
     }
 }

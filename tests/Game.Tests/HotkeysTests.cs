@@ -54,14 +54,16 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void HittingTheRightBubblesOfEachCommandWinsTheGame()
+        public void StartedAlsoByTheCommandEachCommandSpawnsItsBubblesOnceAndHittingTheRightOnesWinsTheGame()
         {
             var scene = Boot();
-            var game = _minigame.Load(scene, startCommand: false);
+            var game = _minigame.Load(scene);
             Assert.Equal("3/3", Hp(game).text);
             for (int round = 1; round <= 2; round++)
             {
                 Assert.True(Host.RunUntil(() => Question(game).Contains($"Команда {round}/2"), 10));
+                Host.Run(2.1f);
+                Assert.Equal(6, game.transform.Find("MainParent/Answers").childCount);
                 Assert.True(Hit(game, Question(game).EndsWith("Copy") ? "Ctrl+C" : "Ctrl+V", 3));
             }
 

@@ -136,9 +136,10 @@ namespace PrivaVex.Gameplay
         }
 
         /// <summary>
-        /// This can run several times: from the start dialog, from HideRules and after the
-        /// tutorial. The tutorial is queued only while shownTutorial is false and tutorial stages
-        /// exist.
+        /// Runs from the start dialog, the start command, HideRules and after the tutorial; a
+        /// subclass builds its pieces or first round only on the first run, while gameStarted is
+        /// still false. The tutorial is queued only while shownTutorial is false and tutorial
+        /// stages exist.
         /// </summary>
         public virtual void StartMinigame()
         {

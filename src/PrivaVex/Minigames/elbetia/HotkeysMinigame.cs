@@ -106,9 +106,10 @@ namespace PrivaVex.Minigames.elbetia
 
         public override void StartMinigame()
         {
+            var firstStart = !gameStarted;
             base.StartMinigame();
 
-            StartRound();
+            if (firstStart) StartRound();
         }
 
         protected override bool StartRound()

@@ -56,8 +56,9 @@ namespace PrivaVex.Minigames.elbetia.GroupProcessesMinigame
 
         public override void StartMinigame()
         {
+            var firstStart = !gameStarted;
             base.StartMinigame();
-            StartRound();
+            if (firstStart) StartRound();
         }
 
         protected override bool StartRound()

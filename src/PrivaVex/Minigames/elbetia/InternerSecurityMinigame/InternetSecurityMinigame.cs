@@ -44,8 +44,9 @@ namespace PrivaVex.Minigames.elbetia.InternerSecurityMinigame
 
         public override void StartMinigame()
         {
+            var firstStart = !gameStarted;
             base.StartMinigame();
-            StartRound();
+            if (firstStart) StartRound();
         }
 
         protected override bool NextRoundPresence()

@@ -53,8 +53,9 @@ namespace PrivaVex.Minigames.elbetia.ProcessesProperties
         
         public override void StartMinigame()
         {
+            var firstStart = !gameStarted;
             base.StartMinigame();
-            StartRound();
+            if (firstStart) StartRound();
         }
         
         /// <summary>
