@@ -30,9 +30,6 @@ public class OsStagesMinigame : DragDropManager
         //Random shuffle
         for (var i = 0; i < spawns.Count; i++)
         {
-            // This cast throws if any spawn in the list is not an OsStagesMinigameSpawn, even
-            // though the result is not used.
-            var sp = (OsStagesMinigameSpawn) spawns[i];
             // Fisher-Yates shuffle: the range starts at i, so earlier positions are never
             // revisited and each order is equally likely.
             var rnd = Random.Range(i, spawns.Count);

@@ -194,8 +194,8 @@ public class SortMinigame : DragDropManager
 
 
     /// <summary>
-    /// True when the piece is not 0 and some first-row target holds a piece with the given slotId.
-    /// Second-row targets are also checked against the first row.
+    /// True when the piece is not 0 and some target of t's own row holds a piece with the given
+    /// slotId.
     /// </summary>
     private bool IsTargetCorrect(DragDropTarget t, int slotId)
     {
@@ -208,7 +208,8 @@ public class SortMinigame : DragDropManager
             return false;
         }
 
-        var sameSlot = _targets.Find(x =>
+        IEnumerable<DragDropTarget> row = _targets.Contains(t) ? _targets : _secondTargets;
+        var sameSlot = row.FirstOrDefault(x =>
             x.InsertedPiece != null && x.InsertedPiece.slotId == slotId);
         //Есть соответствие
         if (sameSlot)

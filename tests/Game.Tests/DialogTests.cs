@@ -69,7 +69,9 @@ namespace Game.Tests
         [Fact]
         public void ARunOfLinesShowsTheWindowPlacesTheSpeakersAndEndsWithEveryoneBackInPlace()
         {
-            var scene = Dialogs((_visitor, "Hello"), (_guide, "Welcome"));
+            var scene = Dialogs((_visitor, "Hello"), (_guide, "Welcome"), (_guide, "Come in"));
+            var hello = new AudioClip("Hello", 2);
+            scene.Flowchart.FindBlock("Talk").CommandList[1].Set("voiceOverClip", hello);
             Send(scene, "Talk");
             Host.RunUntil(() => Story(scene) == "Hello");
             var nameText = scene.Objects["NameText"];
@@ -94,9 +96,13 @@ namespace Game.Tests
             Assert.Equal(1.5f, target.localScale.x, 2);
 
             ReadLine();
+            Host.RunUntil(() => Story(scene) == "Come in");
+            ReadLine();
             Assert.Contains("dialogs over", Mark.Marks);
             Host.Run(1.5f);
             Assert.False(scene.DialogWindow.GetComponent<CanvasGroup>().interactable);
+            Assert.Equal("Come in", Story(scene));
+            Assert.Single(scene.DialogWindow.GetComponent<AudioSource>().PlayedClips, hello);
             Assert.Equal(1, target.localScale.x, 2);
             Assert.True(guide.transform.localScale.x < 1.01f);
             Assert.True(visitor == null);

@@ -21,7 +21,6 @@ namespace Game.Tests
             var main = _minigame.Main;
             var targets = Enumerable.Range(0, 3).Select(i => (DragDropTarget)Target<OsStagesMinigameTarget>(main, $"Target{i}", new Vector2(-400 + 400 * i, 200))).ToList();
             var spawns = Enumerable.Range(0, 3).Select(i => (DragDropSpawn)Spawn<OsStagesMinigameSpawn>(main, $"Spawn{i}", new Vector2(-400 + 400 * i, -200))).ToList();
-            Spawn<OSStagesMinigameSpawn>(main, "OtherSpawn", new Vector2(0, -400));
             _minigame.Data.Set("piecePrefab", Piece<OsStagesMinigameSlot>("Stage")).Set("_rightOutlineColor", Color.green).Set("_wrongOutlineColor", Color.red)
                 .Set("puzzleBasePieces", new[] { "Hardware", "System", "Application" }.Select((text, id) =>
                     new DragDropData.PuzzleBasePieceData { id = id, pieceText = text, color = Color.yellow, additionalColor = Color.blue }).ToList())
@@ -70,19 +69,17 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheOtherStageSpawnMakesAPieceOfTheSameMinigameThatCountsInItsTarget()
+        public void AGameOfTheOtherStageSpawnsAndPiecesLoadsAndWins()
         {
+            _minigame.Game.Set("spawns", Enumerable.Range(0, 3).Select(i => (DragDropSpawn)Spawn<OSStagesMinigameSpawn>(_minigame.Main, $"OtherSpawn{i}", new Vector2(-400 + 400 * i, -400))).ToList());
             _minigame.Data.Set("piecePrefab", Piece<OSStagesMinigameSlot>("OtherStage"));
             var scene = Boot();
             var game = _minigame.Load(scene, startCommand: false);
-            var spawn = game.transform.Find("MainParent/OtherSpawn").GetComponent<OSStagesMinigameSpawn>();
-            spawn.Init(game, 1);
-            var piece = (OSStagesMinigameSlot)spawn.insertedPiece;
+            var piece = (OSStagesMinigameSlot)Piece(game, 1);
             Assert.Equal(("System", Color.yellow), (piece.objText.text, piece.objText.color));
-
-            Drag(piece, Target(game, 1));
-            Assert.Same(piece, Target(game, 1).InsertedPiece);
-            Assert.True(Target(game, 1).IsInsertedValidSlot());
+            for (int i = 0; i < 3; i++) Drag(Piece(game, i), Target(game, i));
+            Click(Check(game));
+            Wins(game);
         }
     }
 }

@@ -9,7 +9,7 @@ using static Game.Tests.DragDrop;
 
 namespace Game.Tests
 {
-    /// <summary>Two rows of two targets; pieces numbered 1, 1, 2, 2 and 0.</summary>
+    /// <summary>Two rows of two targets; pieces numbered 1, 1, 2, 2, 0 and 2.</summary>
     public class SortTests : GameTest
     {
         private readonly MinigamePrefab<SortMinigame, SortMinigameData> _minigame;
@@ -27,10 +27,10 @@ namespace Game.Tests
             }).ToArray();
             var target = Host.MakePrefab(new GameObject("SortTarget", typeof(RectTransform)));
             TargetOn<SortMinigameTarget>(target);
-            var spawns = Enumerable.Range(0, 5).Select(i => (DragDropSpawn)Spawn<SortMinigameSpawn>(main, $"Spawn{i}", new Vector2(-800 + 400 * i, -300))).ToList();
+            var spawns = Enumerable.Range(0, 6).Select(i => (DragDropSpawn)Spawn<SortMinigameSpawn>(main, $"Spawn{i}", new Vector2(-800 + 400 * i, -300))).ToList();
             _minigame.Data.Set("piecePrefab", Piece<SortMinigameSlot>("Number")).Set("targetSlotPrefab", target)
                 .Set("_rightOutlineColor", Color.green).Set("_wrongOutlineColor", Color.red)
-                .Set("puzzleBasePieces", new[] { "1", "1", "2", "2", "0" }.Select(text => new DragDropData.PuzzleBasePieceData { pieceText = text }).ToList())
+                .Set("puzzleBasePieces", new[] { "1", "1", "2", "2", "0", "2" }.Select(text => new DragDropData.PuzzleBasePieceData { pieceText = text }).ToList())
                 .Set("puzzleBaseTargetSlots", new[] { 0, 0, 1, 1 }.Select(id => new DragDropData.PuzzleBaseTargetSlotData { id = id }).ToList());
             _minigame.Game.Set("_sortData", _minigame.Data).Set("checkCorrectionButton", Button(main, "Check"))
                 .Set("_spawnZone", Child(main, "SpawnZone").AddComponent<SortMinigameSpawnZone>())
@@ -66,13 +66,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AZeroInTheFirstRowFailsIsHintedAndTheLastAttemptReplaysBothRows()
+        public void ASecondRowWithoutItsOneFailsAZeroInTheFirstRowIsHintedAndTheLastAttemptReplaysBothRows()
         {
             var scene = Boot();
             var game = _minigame.Load(scene, startCommand: false);
-            Drag(Piece(game, 0), Zone(game, 1));
             Drag(Piece(game, 1), Zone(game, 1));
-            Drag(Piece(game, 1, 1), Zone(game, 2));
+            Drag(Piece(game, 2), Zone(game, 1));
+            Drag(Piece(game, 2, 1), Zone(game, 2));
+            Drag(Piece(game, 2, 2), Zone(game, 2));
+            Assert.Equal(new[] { 2, 2 }, Numbers(game, 2));
             CheckFails(game, Check(game));
             Assert.Equal(new[] { -1, -1 }, Numbers(game, 1));
 

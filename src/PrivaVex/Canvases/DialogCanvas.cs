@@ -74,9 +74,7 @@ namespace PrivaVex.Canvases
                 writer.WriterEndAllDialogsEvent.AddListener(() =>
                 {
                     Debug.Log("DIALOG_END");
-                    // The same onComplete from the first line is passed to HideDialogWindow when
-                    // all dialogs end.
-                    dialogWindow.HideDialogWindow(onComplete);
+                    dialogWindow.HideDialogWindow(() => { });
                     CharactersController.Instance.ReturnLocationCharactersToDefault();
                     CharactersController.Instance.DisableAllUiCharacters();
                     if(_sceneCanvas.CurrentScene != null)
