@@ -36,6 +36,17 @@ public class ComicsScene : MonoBehaviour
         _comicsCoroutine = StartCoroutine(ShowComics());
     }
 
+    /// <summary>
+    /// A comic closed before its end gives the settings canvas back, as its end would.
+    /// </summary>
+    private void OnDisable()
+    {
+        if (!_gameManager.activeComics)
+            return;
+        ((SettingsCanvas)_gameManager._canvasManager.GetCanvas(typeof(SettingsCanvas))).Show(() => { });
+        _gameManager.activeComics = false;
+    }
+
     private void Update()
     {
         // Holding the primary mouse button or a touch plays the comic three times faster; the same
@@ -109,8 +120,7 @@ public class ComicsScene : MonoBehaviour
             animationId++;
         }
 
-        // Runs only when the coroutine finishes; if the object is disabled mid-comic, activeComics
-        // stays true and the settings canvas stays hidden.
+        // If the object is disabled mid-comic, OnDisable does this instead.
         settingsCanvas.Show(() => { });
         _gameManager.activeComics = false;
     }

@@ -80,8 +80,8 @@ namespace Game.Tests
             Host.Run(1);
             var visitor = scene.Objects["Left"].transform.GetChild(0);
             Assert.Equal(new Vector3(-1, 1, 1), visitor.localScale);
-            Assert.True(visitor.localPosition.magnitude < 150, visitor.localPosition.ToString());
-            Assert.True(visitor.GetComponentInChildren<SkeletonGraphic>().color.r > 0.5f);
+            Assert.Equal(Vector3.zero, visitor.localPosition);
+            Assert.Equal(Color.white, visitor.GetComponentInChildren<SkeletonGraphic>().color);
             Assert.Equal("wave", visitor.GetComponentInChildren<SkeletonGraphic>().AnimationState.GetCurrent(0).Animation.Name);
 
             ReadLine();
@@ -110,11 +110,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ALineWithoutACharacterEndsTheOpenDialogAndTheSpriteVariantRecoloursTheBackdrop()
+        public void ALineWithoutACharacterEndsTheOpenDialogAndTheSpriteVariantRecoloursTheBackdropAndShowsItsSprite()
         {
             var scene = Dialogs((_visitor, "Hi"), (null, ""));
-            scene.AddBlock("Sprite", "Sprite", scene.Command<ControlDialogWithSprite>().Set("_data", _visitor).Set("storyText", "Look")
-                .Set("_portraitPositions", DialogScenePositions.Right).Set("_controlBackColor", true).Set("_characterBackColor", Color.red));
+            var paintedPrefab = Host.MakePrefab(new GameObject("Painted", typeof(RectTransform)));
+            Child(paintedPrefab.transform, "Portrait", typeof(Image));
+            paintedPrefab.AddComponent<CharacterUi>();
+            var portrait = new Sprite();
+            scene.AddBlock("Sprite", "Sprite", scene.Command<ControlDialogWithSprite>().Set("_data", Character("Painted", paintedPrefab)).Set("storyText", "Look")
+                .Set("_sprite", portrait).Set("_portraitPositions", DialogScenePositions.Right).Set("_controlBackColor", true).Set("_characterBackColor", Color.red));
             Send(scene, "Talk");
             Host.RunUntil(() => Story(scene) == "Hi");
             ReadLine();
@@ -129,6 +133,7 @@ namespace Game.Tests
             Host.Run(1);
             Assert.True(scene.DialogWindow.GetComponent<CanvasGroup>().interactable);
             Assert.Equal(1, scene.Objects["Right"].transform.childCount);
+            Assert.Same(portrait, scene.Objects["Right"].GetComponentInChildren<Image>().sprite);
         }
 
         private static GoToNextLocationState GoTo(MainScene scene, int state) =>

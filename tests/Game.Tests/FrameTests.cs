@@ -82,6 +82,9 @@ namespace Game.Tests
             Assert.True(Rules(game).IsPlaying("RulesPanelClose"));
             Assert.False(blocker.enabled);
             Assert.True(game.gameStarted);
+
+            Click(Part(game, "ShowTutorialButton"));
+            Assert.Empty(Errors());
         }
 
         [Fact]
@@ -144,15 +147,20 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void StarsGoAtMostOnePerLossAndNeverBelowOne()
+        public void StarsGoAtMostOnePerLossAlsoInAHiddenPanelAndNeverBelowOne()
         {
             _minigame.Data.Set("_errorPointsLose", 2f).Set("_attemptsToShowRightAnswersAndEndMG", 9);
             var scene = Boot();
             var game = _minigame.Load(scene);
             var stars = game.GetComponentInChildren<StarsController>();
             var slider = game.GetComponentInChildren<Slider>();
-            var seen = new List<(int, float)>();
-            for (int i = 0; i < 3; i++)
+            var panel = Example.MainScene.Child(game.transform, "Panel");
+            stars.transform.SetParent(panel.transform);
+            panel.SetActive(false);
+            Click(Part(game, "losePointButton"));
+            var seen = new List<(int, float)> { (stars.GetScore(), slider.value) };
+            panel.SetActive(true);
+            for (int i = 0; i < 2; i++)
             {
                 Click(Part(game, "losePointButton"));
                 Host.Run(3);
@@ -160,6 +168,7 @@ namespace Game.Tests
             }
 
             Assert.Equal(new[] { (2, 1f), (1, 0f), (1, 0f) }, seen);
+            Assert.Empty(Errors());
         }
     }
 }

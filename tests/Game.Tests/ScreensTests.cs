@@ -129,6 +129,8 @@ namespace Game.Tests
             var game = minigame.Load(scene);
             scene.Core.cheatMenuOpened = true;
             Input.PressKey(KeyCode.Tab);
+            Host.Step(2);
+            Input.PressKey(KeyCode.Tab);
             Host.Run(0.6f);
             var winScreen = game.GetComponentInChildren<WinLoseScreen>();
             Assert.Equal("+3", winScreen.Get<TextMeshProUGUI>("_scoreCountText").text);

@@ -287,6 +287,8 @@ namespace Game.Tests
             Assert.True(Host.RunUntil(() => !scene.Flowchart.FindBlock("Go").IsExecuting(), 5));
             Host.Run(3);
             Assert.DoesNotContain("comics over", Mark.Marks);
+            Assert.False(scene.GameManager.activeComics);
+            Assert.True(scene.Settings.enabled);
         }
 
         [Fact]

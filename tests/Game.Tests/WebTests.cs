@@ -34,7 +34,7 @@ namespace Game.Tests
         {
             public GameObject Window;
             public Button[] Trainers;
-            public Button Student, Teacher, Next;
+            public Button Student, Parent, Teacher, Next;
             public Toggle Abroad;
             public TMP_Dropdown Regions, Cities, Countries, Grades;
         }
@@ -53,10 +53,11 @@ namespace Game.Tests
             {
                 Window = Child(t, "RegistrationForm"),
                 Trainers = new[] { "First", "Second", "Third" }.Select(n => Button(t, n)).ToArray(),
-                Student = Button(t, "Student"), Teacher = Button(t, "Teacher"), Next = Button(t, "Next"),
+                Student = Button(t, "Student"), Parent = Button(t, "Parent"), Teacher = Button(t, "Teacher"), Next = Button(t, "Next"),
                 Abroad = Child(t, "NotFromRussia", typeof(Toggle)).GetComponent<Toggle>(),
                 Regions = Dropdown(t, "Regions"), Cities = Dropdown(t, "Cities"), Countries = Dropdown(t, "Countries"), Grades = Dropdown(t, "Grades"),
             };
+            form.Next.interactable = false;
             form.Grades.options.AddRange(Enumerable.Range(1, 11).Select(g => new TMP_Dropdown.OptionData { text = g.ToString() }));
             Child(t, "ClassSelector").AddComponent<ClassSelector>()
                 .Set("registrationForm", form.Window).Set("registrationSecondStep", Child(t, "SecondStep"))
@@ -66,7 +67,7 @@ namespace Game.Tests
                 .Set("isFromRussiaToggle", form.Abroad).Set("regionsDropdown", form.Regions).Set("countriesDropdown", form.Countries)
                 .Set("citiesDropdown", form.Cities).Set("classDropdown", form.Grades)
                 .Set("firstTrainer", form.Trainers[0]).Set("secondTrainer", form.Trainers[1]).Set("thirdTrainer", form.Trainers[2])
-                .Set("studentButton", form.Student).Set("parentButton", Button(t, "Parent")).Set("teacherButton", form.Teacher)
+                .Set("studentButton", form.Student).Set("parentButton", form.Parent).Set("teacherButton", form.Teacher)
                 .Set("nextStepButton", form.Next).Set("closeButton", Button(t, "Close"));
             return form;
         }
@@ -106,6 +107,32 @@ namespace Game.Tests
             Assert.Equal("middle", scene.Flowchart.GetVariable("SelectedClass").Value);
             Assert.Equal(new[] { "game loaded" }, Mark.Marks);
             Assert.False(form.Window.activeSelf);
+        }
+
+        [Fact]
+        public void AParentRegistersWithACityOfTheLastRegionPickedAndAfterAFailedTryAgain()
+        {
+            Form form = null;
+            Boot(TrainerNames.classSelectorRegister, s => form = Registration(s));
+            Click(form.Trainers[2]);
+            Click(form.Parent);
+            form.Regions.value = 1;
+            form.Regions.value = 2;
+            Host.Step();
+            Assert.Equal(new[] { "Альметьевск", "Казань", "Набережные Челны" }, Options(form.Cities));
+            form.Cities.value = 1;
+            Environment.SetEnvironmentVariable("LESSONS_SERVER_URL", "http://127.0.0.1:1");
+            Click(form.Next);
+            Host.Step(3);
+            Assert.True(form.Window.activeSelf);
+            Environment.SetEnvironmentVariable("LESSONS_SERVER_URL", _server.Url);
+            Click(form.Next);
+            Host.Step(3);
+
+            Assert.False(form.Window.activeSelf);
+            var sent = _server.Registrations.Single().Value;
+            Assert.Equal(new object[] { 91, "parent", "self", 16, 3 },
+                new object[] { (int)sent["id_trainer"], (string)sent["type"], (string)sent["pass_type"], (int)sent["id_region"], (int)sent["id_city"] });
         }
 
         [Fact]
@@ -149,6 +176,16 @@ namespace Game.Tests
             Assert.Equal(new object[] { 2, 1, "junior", (int)Time.time },
                 new object[] { (int)result["score"], (int)result["attempts_num"], (string)result["trainer_name"], (int)result["time_spent"] });
             Assert.Equal(new[] { $"https://lessons.example/certificate/{session}?score=2" }, Application.OpenedUrls);
+        }
+
+        [Fact]
+        public void AResultTheServerRefusesOpensNoCertificateButTheGameStillQuits()
+        {
+            Environment.SetEnvironmentVariable("GAME_PAGE_URL", LessonsServer.LessonsServer.PageUrl + "?session_id=unknown");
+            var scene = Boot(TrainerNames.junior, s => Play(s, "Certificate", s.Command<OpenCertificateCommand>()), BuildType.Normal);
+            Send(scene, "Certificate");
+            Assert.True(Host.RunUntil(() => Application.QuitRequested, 2));
+            Assert.Empty(Application.OpenedUrls);
         }
 
         [Fact]

@@ -69,12 +69,14 @@ namespace PrivaVex.Canvases
                 Show(() => { });
                 _dialogActive = true;
                 dialogWindow.ShowDialogWindow(onComplete);
+                // The window shown here is the one hidden at the end, whichever a later line picks.
+                var shownWindow = dialogWindow;
                 // The listener clears every listener on the event when it runs, so the next dialog
                 // run can add its own without stacking.
                 writer.WriterEndAllDialogsEvent.AddListener(() =>
                 {
                     Debug.Log("DIALOG_END");
-                    dialogWindow.HideDialogWindow(() => { });
+                    shownWindow.HideDialogWindow(() => { });
                     CharactersController.Instance.ReturnLocationCharactersToDefault();
                     CharactersController.Instance.DisableAllUiCharacters();
                     if(_sceneCanvas.CurrentScene != null)

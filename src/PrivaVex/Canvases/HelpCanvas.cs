@@ -118,9 +118,6 @@ namespace PrivaVex.Canvases
                 
                 for(int i = 0; i < tutorials.Count; i++)
                 {
-                    // skip is reset before each step so a click on the previous step does not skip
-                    // this one.
-                    skip = false;
                     var tutorial = tutorials[i];
                     ShowHelpText(tutorial.ruleText, true);
                     // An empty message sends nothing to the minigame.
@@ -133,6 +130,9 @@ namespace PrivaVex.Canvases
                     helpTextPanel.anchoredPosition = tutorial.slidePanelDown ? new Vector3(0, -380, 0) : new Vector3(0, 0, 0);
                     // The half-second pause lets the step show before a click can advance it.
                     yield return new WaitForSeconds(0.5f);
+                    // skip is reset after the pause, so a click on the previous step or during the
+                    // pause does not skip this one.
+                    skip = false;
                     while (!skip)
                     {
                         yield return new WaitForEndOfFrame();

@@ -75,11 +75,11 @@ namespace PrivaVex.Canvases
                     animation.Play(animationName);
                 }
                 yield return new WaitForEndOfFrame();
-                // The loop runs a fixed 2.7333 s whatever the measured clip length; dividing by
-                // 0.027333 turns elapsed time into a percentage, so 50 % is about 1.37 s.
-                while (currentLength < 2.7333f)
+                // The loop runs for the measured clip length; dividing by a hundredth of it turns
+                // elapsed time into a percentage, so 50 % of a 2.7333 s clip is about 1.37 s.
+                while (currentLength < animationLength)
                 {
-                    if (currentLength / 0.027333f > middlePercentage && !passed)
+                    if (currentLength / (animationLength / 100f) > middlePercentage && !passed)
                     {
                         onMid.Invoke();
                         passed = true;

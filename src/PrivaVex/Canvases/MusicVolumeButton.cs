@@ -24,6 +24,7 @@ namespace PrivaVex.Canvases
         {
             _button.onClick.AddListener(OnButtonPressed);
             _soundManager = (SoundManager)CoreCL.Instance.GetManager(typeof(SoundManager));
+            UpdateVisualState();
         }
         private void OnDestroy()
         {
@@ -39,8 +40,7 @@ namespace PrivaVex.Canvases
         }
         private void UpdateVisualState()
         {
-            // The alpha is only refreshed on a press, so the image keeps its editor alpha until
-            // the first click.
+            // Refreshed at Start and on each press.
             var newAlpha = _soundManager.IsMusicOn ? 1f : _disableAlpha;
             var currentColor = _buttonImage.color;
             currentColor.a = newAlpha;

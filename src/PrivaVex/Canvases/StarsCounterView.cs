@@ -28,8 +28,9 @@ namespace PrivaVex.Canvases
         /// </summary>
         private string GetCorrectCommentByCount(int gmTotalStars)
         {
-            // The numbers 10 to 20 always take "баллов", whatever their last digit.
-            if (gmTotalStars >= 10 && gmTotalStars <= 20)
+            // Numbers ending in 10 to 20, e.g. 12 or 112, always take "баллов", whatever their last
+            // digit.
+            if (gmTotalStars % 100 >= 10 && gmTotalStars % 100 <= 20)
             {
                 return "баллов";
             }

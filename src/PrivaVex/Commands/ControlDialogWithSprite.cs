@@ -56,7 +56,8 @@ namespace PrivaVex.Commands
                 CharacterData = _data,
                 pos = _portraitPositions,
                 zoomAmount = _zoomAmount,
-                voiceClipLength = voiceLength
+                voiceClipLength = voiceLength,
+                sprite = _sprite
             };
 
             // The backdrop is recoloured before the dialog starts, so the first frame already

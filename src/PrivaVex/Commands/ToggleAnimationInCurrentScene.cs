@@ -27,9 +27,12 @@ namespace PrivaVex.Commands
                 var clSceneCanvas =
                     (SceneCanvas)((MainCanvasManager)CoreCL.Instance.GetManager(typeof(MainCanvasManager)))
                     .GetCanvas(typeof(SceneCanvas));
-                // Needs a loaded scene that has an Animation component. Neither is checked here.
-                clSceneCanvas.CurrentScene.GetComponent<Animation>().Play(animationName);
-                Debug.Log(animationName + "  " + clSceneCanvas.CurrentScene.name);
+                // Without a loaded scene that has an Animation component nothing plays.
+                if (clSceneCanvas.CurrentScene != null && clSceneCanvas.CurrentScene.TryGetComponent(out Animation sceneAnimation))
+                {
+                    sceneAnimation.Play(animationName);
+                    Debug.Log(animationName + "  " + clSceneCanvas.CurrentScene.name);
+                }
             }
 
             // Continue runs right after Play, so the flow does not wait for the animation to end.

@@ -47,6 +47,14 @@ namespace PrivaVex.Commands
                     yield return new WaitForEndOfFrame();
                 }
 
+                // A comic closed with its scene also clears activeComics; the block stops then too.
+                if (manager._canvasManager.CurrentActiveClScene == null ||
+                    manager._canvasManager.CurrentActiveClScene.name != comicsSceneName)
+                {
+                    StopParentBlock();
+                    yield break;
+                }
+
                 Continue();
             }
         }

@@ -31,8 +31,8 @@ namespace PrivaVex.Commands
             {
                 // The name is saved here to detect a different minigame later.
                 string minigame = minigameCanvas.CurrentMinigame.name;
-                // Reads gameCompleted before the null check below, so if the minigame is
-                // destroyed, this line itself throws.
+                // A destroyed minigame still reads its gameCompleted field, and the null check
+                // below then stops the block.
                 while (!minigameCanvas.CurrentMinigame.gameCompleted)
                 {
                     if (minigameCanvas.CurrentMinigame != null)

@@ -22,5 +22,9 @@ namespace PrivaVex.Data
         public float zoomAmount;
         public string animationName;
         public float voiceClipLength;
+        /// <summary>
+        /// The portrait of a sprite character (ControlDialogWithSprite); null keeps its image.
+        /// </summary>
+        public UnityEngine.Sprite sprite;
     }
 }

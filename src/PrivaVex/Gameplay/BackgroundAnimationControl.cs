@@ -33,6 +33,12 @@ namespace PrivaVex.Gameplay
             _animation = GetComponent<Animation>();
         }
 
+        private void OnDestroy()
+        {
+            // The copy made in Awake goes with this image.
+            Destroy(_image.material);
+        }
+
         public void AnimateCorrectAnswer(System.Action onComplete)
         {
             AnimateBackground("BackgroundCorrectAnim", onComplete);

@@ -114,6 +114,11 @@ namespace PrivaVex.Gameplay
             {
                 uiCharacterIsActive = true;
             }
+
+            if (_characterImage != null && dialogData.sprite != null)
+            {
+                _characterImage.sprite = dialogData.sprite;
+            }
             
             // Moves and recolours only when the position changes; repeating a position only
             // changes the pose.
@@ -295,6 +300,12 @@ namespace PrivaVex.Gameplay
                 var timeElapsed = 0f;
                 while (timeElapsed < _animationSpeed)
                 {
+                    // Stops if DisableLocationCharacter cleared the graphic mid-fade.
+                    if (_locationGraphic == null)
+                    {
+                        break;
+                    }
+
                     // Each step covers only part of the remaining gap, so colour and scale ease
                     // toward their targets and are not snapped to them.
                     var color = _locationGraphic.color;
@@ -355,6 +366,9 @@ namespace PrivaVex.Gameplay
                 yield return new WaitForEndOfFrame();
             }
 
+            // The easing stops short of the anchor, so the slide ends on it.
+            _activeUiCharacter.transform.localPosition = Vector3.zero;
+            _activeUiCharacter.transform.localScale = targetScale;
             onComplete();
         }
 
@@ -394,6 +408,15 @@ namespace PrivaVex.Gameplay
                 
                 timeElapsed += Time.deltaTime * _animationSpeed;
                 yield return new WaitForEndOfFrame();
+            }
+
+            if (_graphic != null)
+            {
+                _graphic.color = endColor;
+            }
+            else
+            {
+                _characterImage.color = endColor;
             }
         }
 

@@ -298,15 +298,16 @@ namespace PrivaVex.Gameplay
         }
 
         /// <summary>
-        /// Hides the rules first, which starts the game if it has not started. shownTutorial is
-        /// left unchanged.
+        /// Hides the rules first, which starts the game if it has not started; a minigame without
+        /// tutorial stages shows none. shownTutorial is left unchanged.
         /// </summary>
         protected virtual void ShowTutorialThroughButton()
         {
             HideRules();
-            _helpCanvas.StartTutorial(_data._minigameTutorialStagesList[_currentStage].stageTutorials, () =>
-            {
-            });
+            if (_data._minigameTutorialStagesList.Count > 0)
+                _helpCanvas.StartTutorial(_data._minigameTutorialStagesList[_currentStage].stageTutorials, () =>
+                {
+                });
         }
 
         /// <summary>

@@ -43,8 +43,9 @@ namespace PrivaVex.Gameplay
             if (_valueChangeCoroutine != null)
                 StopCoroutine(_valueChangeCoroutine);
 
-            // An inactive object cannot run coroutines, so the value is set directly.
-            if (!gameObject.activeSelf)
+            // An object in an inactive hierarchy cannot run coroutines, so the value is set
+            // directly.
+            if (!gameObject.activeInHierarchy)
             {
                 _slider.value = ValueWithoutAnimation();
                 return;

@@ -42,8 +42,8 @@ namespace PrivaVex.Gameplay
             _winLoseScreenAnimation.Play(AnimationAppear);
             StartCoroutine(WaitAppear(_winLoseScreenAnimation.GetClip(AnimationAppear).length));
             OnShowAction?.Invoke();
-            // A listener is added on every call and never removed, so after two shows one click
-            // runs ContinueGame twice and adds the stars twice.
+            // The listener of an earlier show is replaced, so one click adds the stars once.
+            continueButton.onClick.RemoveAllListeners();
             continueButton.onClick.AddListener(() => ContinueGame(score, onContinue));
         }
 

@@ -80,6 +80,12 @@ namespace PrivaVex.Managers
             request.uploadHandler = new UploadHandlerRaw(jsonToSend) { contentType = "application/json" };
 
             yield return request.SendWebRequest();
+            // A failed registration stores nothing and leaves the form open for another try.
+            if (request.result != UnityWebRequest.Result.Success)
+            {
+                Debug.LogError("Registration failed: " + request.error);
+                yield break;
+            }
             var result = JsonUtility.FromJson<RegistrationRequestForm>(request.downloadHandler.text);
             SessionID = result.session_id;
             _clWebhookFormRequest.session_id = SessionID;
@@ -161,9 +167,11 @@ namespace PrivaVex.Managers
 
         public void OpenURLAndQuit(string jsonURL)
         {
-            // Backslashes are stripped from the link before use, e.g. "a\/b" becomes "a/b".
-            var url = JsonUtility.FromJson<Link>(jsonURL);
-            GoToCertificate(url.link.Replace("\\", ""));
+            // Backslashes are stripped from the link before use, e.g. "a\/b" becomes "a/b". A
+            // failed webhook hands on an empty body, and the game quits without a certificate.
+            var link = string.IsNullOrEmpty(jsonURL) ? null : JsonUtility.FromJson<Link>(jsonURL).link;
+            if (!string.IsNullOrEmpty(link))
+                GoToCertificate(link.Replace("\\", ""));
             CoreCL.Instance.Quit();
         }
 
@@ -192,8 +200,10 @@ namespace PrivaVex.Managers
             request.downloadHandler = new DownloadHandlerBuffer();
 
             yield return request.SendWebRequest();
-            // The body is decoded as UTF-8 and passed on whatever the status.
-            response(Encoding.UTF8.GetString(request.downloadHandler.data));
+            // The body is decoded as UTF-8 and passed on; a failed request passes an empty one.
+            if (request.result != UnityWebRequest.Result.Success)
+                Debug.LogError(url + ": " + request.error);
+            response(request.result == UnityWebRequest.Result.Success ? Encoding.UTF8.GetString(request.downloadHandler.data) : string.Empty);
         }
 
         private void GetSessionIdFromUrl()

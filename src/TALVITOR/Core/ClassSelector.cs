@@ -74,6 +74,7 @@ namespace TALVITOR.Core
         private bool _classSelected;
         private bool _countrySelected;
         private bool _windowOpened;
+        private Coroutine _citiesCoroutine;
 
         private void Start()
         {
@@ -217,9 +218,11 @@ namespace TALVITOR.Core
             // Hide the city caption because the city shown belonged to the previous region.
             citiesDropdown.captionText.gameObject.SetActive(false);
             citiesDropdown.interactable = true;
-            // Every region change starts a new load. The city dropdown stays disabled until that
-            // load fills it.
-            StartCoroutine(GetRegionCities(id_region));
+            // Every region change starts a new load and drops the one still running. The city
+            // dropdown stays disabled until that load fills it.
+            if (_citiesCoroutine != null)
+                StopCoroutine(_citiesCoroutine);
+            _citiesCoroutine = StartCoroutine(GetRegionCities(id_region));
         }
 
         public void SelectCity(int selectedValue)
@@ -228,8 +231,8 @@ namespace TALVITOR.Core
 
             citiesDropdown.captionText.gameObject.SetActive(true);
             classDropdown.interactable = true;
-            // Choosing a city does not enable the next step for a parent.
-            if (_selectedRole != SelectedRole.Parent)
+            // Picking a city enables the next step only when the inside-Russia branch is active.
+            if (not_from_russia == 0)
             {
                 nextStepButton.interactable = true;
             }

@@ -30,6 +30,8 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequest
     {
+        public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
+
         private const string GameHost = "https://lessons.example";
         private static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         private readonly HttpRequestMessage _request;
@@ -43,6 +45,8 @@ namespace UnityEngine.Networking
         public string url { get; }
         public DownloadHandler downloadHandler { get; set; }
         public UploadHandler uploadHandler { get; set; }
+        public Result result { get; private set; }
+        public string error { get; private set; }
 
         public static UnityWebRequest Get(string url) => new UnityWebRequest(url, "GET") { downloadHandler = new DownloadHandlerBuffer() };
 
@@ -72,9 +76,13 @@ namespace UnityEngine.Networking
                 using var response = Client.Send(_request);
                 var body = response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
                 if (downloadHandler != null) downloadHandler.data = body;
+                result = response.IsSuccessStatusCode ? Result.Success : Result.ProtocolError;
+                if (result != Result.Success) error = $"HTTP/1.1 {(int)response.StatusCode} {response.ReasonPhrase}";
             }
             catch (HttpRequestException e)
             {
+                result = Result.ConnectionError;
+                error = e.Message;
                 Debug.LogError($"{url}: {e.Message}");
             }
 
