@@ -19,6 +19,11 @@ public class FileSystemSlot : DragDropSlot
 
         slotId = id;
 
+        if (objImage != null)
+        {
+            objImage.sprite = image;
+        }
+
         if (objText != null)
         {
             objText.text = text == string.Empty ? id.ToString() : text;

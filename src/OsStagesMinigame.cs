@@ -22,7 +22,7 @@ public class OsStagesMinigame : DragDropManager
     internal override void Init(MinigameData md)
     {
         base.Init(md);
-        _data = (OsStagesMinigameData) md;
+        _stagesData = (OsStagesMinigameData) md;
 
         if (checkCorrectionButton != null)
             checkCorrectionButton.onClick.AddListener(CheckCorrection);

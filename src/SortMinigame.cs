@@ -57,10 +57,9 @@ public class SortMinigame : DragDropManager
         for (var i = 0; i < _sortData.PuzzleBaseTargetSlots.Count; i++)
         {
             var data = _sortData.PuzzleBaseTargetSlots[i];
-            // Targets with id 0 are parented to the first row and all others to the second, yet
-            // only id 1 joins _secondTargets. Any id above 1 sits in the second row but is checked
-            // as part of the first.
-            Transform parent = data.id == 0? targetsParent: secondTargetParent;
+            // Targets with id 1 are parented to the second row and all others to the first, as
+            // they are checked below.
+            Transform parent = data.id == 1? secondTargetParent: targetsParent;
             SortMinigameTarget tg = Instantiate(_sortData.TargetSlotPrefab, parent).GetComponent<SortMinigameTarget>();
             tg.Init(data.id, _data, this);
             //Targets with id 1 go to the second line, all others to the first line
@@ -98,8 +97,8 @@ public class SortMinigame : DragDropManager
             var data = _sortData.PuzzleBasePieces[i];
             var spawn = (SortMinigameSpawn) spawns[i];
             spawn.Init(this, data.id);
-            // The spawn's id is overridden: the piece's slotId is parsed from pieceText. Text that
-            // is not a number throws a FormatException.
+            // The spawn's id is overridden: the piece's slotId is parsed from pieceText, an empty
+            // one giving 0. Other text that is not a number throws a FormatException.
             spawn.InitSpawn(_sortData.PuzzleBasePieces[i]);
         }
     }
@@ -245,7 +244,8 @@ public class SortMinigame : DragDropManager
     /// </summary>
     private void CheckCorrection()
     {
-        checkCorrectionButton.interactable = false;
+        if (checkCorrectionButton != null)
+            checkCorrectionButton.interactable = false;
         _completedSlots = 0;
 
         //Прогоняем все таргеты
@@ -287,7 +287,8 @@ public class SortMinigame : DragDropManager
         base.DispatchSlotChanged();
 
         // Enabled when each row has at least one piece, not when all are filled.
-        checkCorrectionButton.interactable = firstTargetZone.HasPieceInserted() && secondTargetZone.HasPieceInserted();
+        if (checkCorrectionButton != null)
+            checkCorrectionButton.interactable = firstTargetZone.HasPieceInserted() && secondTargetZone.HasPieceInserted();
     }
 
     /// <summary>

@@ -26,8 +26,8 @@ public class SortMinigameSpawn : DragDropSpawn
     {
         SortMinigameSlot piece = Instantiate(_data.PiecePrefab, pieceParent).GetComponent<SortMinigameSlot>();
         insertedPiece = piece;
-        // Convert.ToInt32 returns 0 for a null pieceText, and a 0 piece always counts as wrong.
-        piece.Init(_sortMinigameManager, System.Convert.ToInt32(_slotData.pieceText), _slotData.pieceImage, _slotData.pieceText, this);
+        // A null or empty pieceText gives 0, and a 0 piece always counts as wrong.
+        piece.Init(_sortMinigameManager, string.IsNullOrEmpty(_slotData.pieceText) ? 0 : System.Convert.ToInt32(_slotData.pieceText), _slotData.pieceImage, _slotData.pieceText, this);
         gameObject.SetActive(true);
         _sortMinigameManager._pieces.Add(piece);
     }

@@ -74,7 +74,7 @@ public class SortMinigameSpawnZone : MonoBehaviour
                 (polygon[j].y < testPoint.y && polygon[i].y >= testPoint.y))
             {
                 if (
-                    polygon[i].x - (testPoint.x - polygon[i].x) / (polygon[j].x - polygon[i].x) *
+                    polygon[i].x + (testPoint.y - polygon[i].y) / (polygon[j].y - polygon[i].y) *
                     (polygon[j].x - polygon[i].x) > testPoint.x)
                 {
                     result = !result;

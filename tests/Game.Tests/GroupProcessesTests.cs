@@ -85,6 +85,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WithoutGroupsInTheSceneTheFirstQuestionBuildsThem()
+        {
+            _minigame.Game.Set("_onSceneAnswerGroups", new List<AnswerGroupHolder>()).Set("_answerGroupPrefab", GroupPrefab());
+            var question = _minigame.Data.Questions[0];
+            question.AnswerGroups = Enumerable.Range(1, 3).Select(g => new AnswerGroup { GroupTitle = "G" + g, AnswerVariants = new List<string> { "A" + g, "B" + g } }).ToList();
+            _minigame.Data.Questions[0] = question;
+            var scene = Boot();
+            var game = _minigame.Load(scene, startCommand: false);
+            var groups = game.transform.Find("MainParent/Containers").GetComponentsInChildren<AnswerGroupHolder>();
+            Assert.Equal(new[] { 2, 2, 2 }, groups.Select(g => g.ButtonsCount));
+            Assert.Empty(Errors());
+        }
+
+        [Fact]
         public void ADeletedChainFreesItsButtonsAMixedChainFailsHintsFollowAndTheLastAttemptReplaysTheChains()
         {
             var scene = Boot();

@@ -73,6 +73,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ABubbleThatIsOnlyPartOfTheAnswerIsWrong()
+        {
+            _minigame.Data.Set("Questions", new List<Question> { new Question { QuestionText = "Start menu", CorrectAnswer = "Ctrl+Esc" }, new Question { QuestionText = "Cancel", CorrectAnswer = "Esc" } });
+            var scene = Boot();
+            var game = _minigame.Load(scene, startCommand: false);
+            Host.RunUntil(() => Question(game).Contains("Команда 1/2"));
+            if (Question(game).EndsWith("Cancel"))
+            {
+                Assert.True(Hit(game, "Esc", 3));
+                Assert.True(Host.RunUntil(() => Question(game).Contains("Команда 2/2"), 10));
+            }
+
+            Assert.True(Hit(game, "Esc", 1));
+            Assert.Equal("2/3", Hp(game).text);
+        }
+
+        [Fact]
         public void RightBubblesThatEscapeCostLivesAndTheAnswerIsShown()
         {
             _minigame.Prefab.transform.Find("MainParent/Top").GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -240);

@@ -25,7 +25,7 @@ namespace Game.Tests
                 .Set("puzzleBasePieces", new[] { "Hardware", "System", "Application" }.Select((text, id) =>
                     new DragDropData.PuzzleBasePieceData { id = id, pieceText = text, color = Color.yellow, additionalColor = Color.blue }).ToList())
                 .Set("puzzleBaseTargetSlots", Enumerable.Range(0, 3).Select(id => new DragDropData.PuzzleBaseTargetSlotData { id = id }).ToList());
-            _minigame.Game.Set("_stagesData", _minigame.Data).Set("checkCorrectionButton", Button(main, "Check"))
+            _minigame.Game.Set("checkCorrectionButton", Button(main, "Check"))
                 .Set("spawns", spawns).Set("_targets", targets).Set("draggingPieceParent", Child(main, "Dragging").transform);
         }
 

@@ -29,7 +29,7 @@ namespace Game.Tests
                     new AnswerGroup { GroupTitle = "Place", AnswerVariants = new List<string> { "In memory", "On disk" } },
                 });
             _minigame.Game.Set("_popupWindow", Popup(main, "Popup")).Set("_chainsContainer", Child(main, "Chains").transform)
-                .Set("_answerGroupContainer", Child(main, "Groups").transform).Set("_roundText", Text(main, "Round"))
+                .Set("_answerGroupContainer", Child(main, "Groups", typeof(GridLayoutGroup)).transform).Set("_roundText", Text(main, "Round"))
                 .Set("_boldQuestionText", Text(main, "Question")).Set("_questionText", Text(main, "Extra"))
                 .Set("_answerGroupPrefab", GroupPrefab()).Set("_chainDrawerPrefab", LinePrefab()).Set("_checkAnswerButton", Button(main, "Check"));
         }
@@ -55,6 +55,8 @@ namespace Game.Tests
             Assert.False(Check(game).interactable);
             Picks(game, "In memory");
             Assert.True(Check(game).interactable);
+            var line = game.GetComponentInChildren<UILineRenderer>().Points;
+            Assert.Equal(Mathf.Abs(Answer(game, "In memory").transform.position.y - Answer(game, "Running").transform.position.y), Mathf.Abs(line[3].y - line[0].y));
             Assert.Equal("A process is", game.transform.Find("MainParent/Question").GetComponent<TMP_Text>().text);
 
             Click(Check(game));

@@ -43,17 +43,18 @@ namespace Game.Tests
                 .Set("_checkAnswerButton", Button(main, "Check"));
         }
 
-        private static AnswerButton Answer(ProcessesMinigame game, string text, int round = 0) =>
-            game.transform.Find("MainParent/Groups").Cast<Transform>().Skip(2 * round).SelectMany(g => g.GetComponentsInChildren<AnswerButton>())
-                .First(a => a.AnswerText == text);
+        private static Transform Groups(ProcessesMinigame game) => game.transform.Find("MainParent/Groups");
+
+        private static AnswerButton Answer(ProcessesMinigame game, string text) =>
+            Groups(game).GetComponentsInChildren<AnswerButton>().First(a => a.AnswerText == text);
 
         private static Button Check(ProcessesMinigame game) => game.transform.Find("MainParent/Check").GetComponent<Button>();
         private static Color[] Lines(ProcessesMinigame game) => game.transform.Find("MainParent/Chains").GetComponentsInChildren<UILineRenderer>().Select(l => l.color).ToArray();
 
-        private static void Pair(ProcessesMinigame game, string first, string second, int round = 0)
+        private static void Pair(ProcessesMinigame game, string first, string second)
         {
-            Press(Answer(game, first, round));
-            Press(Answer(game, second, round));
+            Press(Answer(game, first));
+            Press(Answer(game, second));
         }
 
         [Fact]
@@ -87,10 +88,11 @@ namespace Game.Tests
             Assert.Equal(new[] { "StartMgBlock", "ErrorInMgBlock" }, Mark.Marks);
 
             Host.Run(1.5f);
-            Press(Answer(game, "CPU", 1));
-            Assert.Equal(Color.cyan, Answer(game, "CPU", 1).GetComponent<Image>().color);
-            Press(Answer(game, "Store", 1));
-            Pair(game, "Disk", "Compute", 1);
+            Assert.Equal(2, Groups(game).childCount);
+            Press(Answer(game, "CPU"));
+            Assert.Equal(Color.cyan, Answer(game, "CPU").GetComponent<Image>().color);
+            Press(Answer(game, "Store"));
+            Pair(game, "Disk", "Compute");
             Click(Check(game));
             Assert.True(Host.RunUntil(() => Mark.Marks.Contains("FailMgBlock"), 5));
             Assert.True(Host.RunUntil(() => Lines(game).Length > 0, 5));

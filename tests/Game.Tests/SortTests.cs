@@ -9,7 +9,7 @@ using static Game.Tests.DragDrop;
 
 namespace Game.Tests
 {
-    /// <summary>Two rows of two targets; pieces numbered 1, 1, 2, 2, 0 and 2.</summary>
+    /// <summary>Two rows of two targets; pieces numbered 1, 1, 2, 2, 2 and one without a number (0).</summary>
     public class SortTests : GameTest
     {
         private readonly MinigamePrefab<SortMinigame, SortMinigameData> _minigame;
@@ -30,7 +30,7 @@ namespace Game.Tests
             var spawns = Enumerable.Range(0, 6).Select(i => (DragDropSpawn)Spawn<SortMinigameSpawn>(main, $"Spawn{i}", new Vector2(-800 + 400 * i, -300))).ToList();
             _minigame.Data.Set("piecePrefab", Piece<SortMinigameSlot>("Number")).Set("targetSlotPrefab", target)
                 .Set("_rightOutlineColor", Color.green).Set("_wrongOutlineColor", Color.red)
-                .Set("puzzleBasePieces", new[] { "1", "1", "2", "2", "0", "2" }.Select(text => new DragDropData.PuzzleBasePieceData { pieceText = text }).ToList())
+                .Set("puzzleBasePieces", new[] { "1", "1", "2", "2", "", "2" }.Select(text => new DragDropData.PuzzleBasePieceData { pieceText = text }).ToList())
                 .Set("puzzleBaseTargetSlots", new[] { 0, 0, 1, 1 }.Select(id => new DragDropData.PuzzleBaseTargetSlotData { id = id }).ToList());
             _minigame.Game.Set("_sortData", _minigame.Data).Set("checkCorrectionButton", Button(main, "Check"))
                 .Set("_spawnZone", Child(main, "SpawnZone").AddComponent<SortMinigameSpawnZone>())
@@ -66,6 +66,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WithoutACheckButtonPiecesStillGoIntoTheRows()
+        {
+            _minigame.Game.Set("checkCorrectionButton", (Button)null);
+            var scene = Boot();
+            var game = _minigame.Load(scene, startCommand: false);
+            Drag(Piece(game, 1), Zone(game, 1));
+            Assert.Equal(new[] { 1, -1 }, Numbers(game, 1));
+            Assert.Empty(Errors());
+        }
+
+        [Fact]
         public void ASecondRowWithoutItsOneFailsAZeroInTheFirstRowIsHintedAndTheLastAttemptReplaysBothRows()
         {
             var scene = Boot();
@@ -85,6 +96,7 @@ namespace Game.Tests
             CheckFailsAndReplays(Check(game));
             Assert.Equal(new[] { 1, 2 }, Numbers(game, 1));
             Assert.Equal(new[] { 1, 2 }, Numbers(game, 2));
+            Assert.All(Row(game, 1).Concat(Row(game, 2)), t => Assert.Same(t, t.InsertedPiece._insertedTargetSlot));
         }
     }
 }

@@ -109,16 +109,19 @@ namespace PrivaVex.Minigames
             piece.OnPointerEnter(eventData);
 
             piece.OnBeginDrag(eventData);
+            // The tween alone moves the piece; the drag loop would pull it toward the pointer.
+            piece.StopAllCoroutines();
 
             piece.transform.DOMove(endPos, duration)
                 .OnComplete(() =>
                 {
                     // OnEndDrag returns the piece to its spawn unless it is under a target;
-                    // reparenting afterwards puts it in the target anyway.
+                    // reparenting afterwards puts it in the target anyway, with its link to it.
                     piece.OnEndDrag(endPointerData);
 
                     piece.transform.SetParent(target.pieceParent);
                     piece.transform.localPosition = Vector3.zero;
+                    piece._insertedTargetSlot = target;
                     target.OnItemInsertion(piece);
                 })
                 .SetLink(piece.gameObject);

@@ -336,7 +336,7 @@ namespace PrivaVex.Minigames
         public virtual void ReturnToSpawn()
         {
             // Throws if _initialSpawnSlot is null. Parents to the spawn itself, not its
-            // pieceParent, then eases to its local origin.
+            // pieceParent, then eases to its local origin and upright.
             transform.SetParent(_initialSpawnSlot.transform);
 
             if (_insertedTargetSlot != null)
@@ -345,7 +345,7 @@ namespace PrivaVex.Minigames
             if (_animationCoroutine != null)
                 StopCoroutine(_animationCoroutine);
             _animationCoroutine =
-                StartCoroutine(AnimateWithLerp(Vector3.zero, _initScale, new Quaternion(0, 0, 0, 0), () =>
+                StartCoroutine(AnimateWithLerp(Vector3.zero, _initScale, Quaternion.identity, () =>
                 {
                 }));
         }

@@ -87,8 +87,12 @@ namespace PrivaVex.Minigames
                 {
                     ExecuteWhilePieceWasOverTheSlot();
 
-                    dragDropManager.draggingPiece._isOverSlot = false;
-                    dragDropManager.selectedTargetSlot = null;
+                    // Another target may have claimed the piece in this frame already.
+                    if (dragDropManager.selectedTargetSlot == this)
+                    {
+                        dragDropManager.draggingPiece._isOverSlot = false;
+                        dragDropManager.selectedTargetSlot = null;
+                    }
 
                     HadPiece = false;
                 }
@@ -104,8 +108,7 @@ namespace PrivaVex.Minigames
         {
             if (_inHighlight) return;
 
-            // This dereferences _outline without a null check, unlike the fade below.
-            if (color != default(Color))
+            if (color != default(Color) && _outline != null)
                 _outline.color = color;
 
             _outline?.DOFade(1, 0.5f).SetLink(gameObject);
@@ -200,8 +203,8 @@ namespace PrivaVex.Minigames
                 if ((polygon[i].y < testPoint.y && polygon[j].y >= testPoint.y) ||
                     (polygon[j].y < testPoint.y && polygon[i].y >= testPoint.y))
                 {
-                    if (polygon[i].x - (testPoint.x - polygon[i].x) /
-                        (polygon[j].x - polygon[i].x) *
+                    if (polygon[i].x + (testPoint.y - polygon[i].y) /
+                        (polygon[j].y - polygon[i].y) *
                         (polygon[j].x - polygon[i].x) > testPoint.x)
                     {
                         result = !result;

@@ -345,9 +345,8 @@ namespace PrivaVex.Minigames.elbetia
 
         private void CheckCorrect(AnswerButton button)
         {
-            // Contains, not Equals, so any answer text that is a substring of CorrectAnswer counts
-            // as correct. Update uses Equals for escaped bubbles.
-            bool isCorrectAnswer = _currentQuestion.CorrectAnswer.Contains(button.AnswerText);
+            // Only the whole answer counts, as Update compares escaped bubbles.
+            bool isCorrectAnswer = _currentQuestion.CorrectAnswer.Equals(button.AnswerText);
 
             if (isCorrectAnswer)
             {

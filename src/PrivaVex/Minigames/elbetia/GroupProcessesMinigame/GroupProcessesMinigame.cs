@@ -50,7 +50,7 @@ namespace PrivaVex.Minigames.elbetia.GroupProcessesMinigame
             _checkAnswerButton.interactable = false;
 
             // Groups are built once in Init; when none are placed in the scene they come from the
-            // current question, which is read before StartRound sets it.
+            // first stage's question, since StartRound has not set the current one yet.
             CreateAnswerGroups();
         }
 
@@ -177,7 +177,7 @@ namespace PrivaVex.Minigames.elbetia.GroupProcessesMinigame
             }
             else
             {
-                foreach (AnswerGroup group in _currentQuestion.AnswerGroups)
+                foreach (AnswerGroup group in _mgData.Questions[_currentStage].AnswerGroups)
                 {
                     AnswerGroupHolder holder = Instantiate(_answerGroupPrefab, _answerGroupContainer);
                     _groupHolders.Add(holder);

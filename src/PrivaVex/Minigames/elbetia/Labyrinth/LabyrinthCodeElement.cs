@@ -60,8 +60,8 @@ namespace PrivaVex.Minigames.elbetia.Labyrinth
             
             _data.dir = dir;
             _data.stepsAmount = 1;
-            stepsText.text = GetAmountText(_data.stepsAmount);
             _maxSteps = maxSteps;
+            stepsText.text = GetAmountText(_data.stepsAmount);
         }
 
         private void SetCommand(Direction dir, bool isJunior)
@@ -98,16 +98,16 @@ namespace PrivaVex.Minigames.elbetia.Labyrinth
         
         public void HighlightCurrentElement(bool fadeout = false)
         {
-            // Shows the highlight at full opacity, then fades it out over 1 s. Killing the old
-            // tween first keeps two fades from fighting.
+            // Shows the highlight at full opacity, then with fadeout fades it out over 1 s. Killing
+            // the old tween first keeps two fades from fighting.
+            var alphaColor = _activeImage.color;
+            alphaColor.a = 1f;
+            
+            _activeImage.color = alphaColor;
+
+            _tween?.Kill();
             if (fadeout)
             {
-                var alphaColor = _activeImage.color;
-                alphaColor.a = 1f;
-                
-                _activeImage.color = alphaColor;
-
-                _tween?.Kill();
                 _tween = _activeImage.DOFade(0f, 1f).SetEase(Ease.InQuad);
             }
 
@@ -166,8 +166,8 @@ namespace PrivaVex.Minigames.elbetia.Labyrinth
 
         /// <summary>
         /// Builds the scrolling wheel label with the next value, then the current one in bold, then
-        /// the previous one. Wrapping is fixed at 1..9 regardless of _maxSteps. For example, 1
-        /// gives "2,-,1,-,9".
+        /// the previous one. Wrapping follows 1.._maxSteps, as the counter does. For example, 1 with
+        /// a maximum of 9 gives "2,-,1,-,9".
         /// </summary>
         private string GetAmountText(int currentSteps)
         {
@@ -175,9 +175,9 @@ namespace PrivaVex.Minigames.elbetia.Labyrinth
             int next = currentSteps + 1;
             
             if (prev < 1)
-                prev = 9;
+                prev = _maxSteps;
 
-            if (next > 9)
+            if (next > _maxSteps)
                 next = 1;
 
             return next + "\n" +

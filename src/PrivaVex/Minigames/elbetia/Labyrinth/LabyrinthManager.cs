@@ -305,9 +305,9 @@ namespace PrivaVex.Minigames.elbetia.Labyrinth
         public void ScrollToElement(LabyrinthCodeElement codeElement, bool needToHighlight = false)
         {
             _scrollSnap.enabled = true;
-            // Index is shifted by one because the empty placeholder command occupies the first
-            // screen.
-            _scrollSnap.ChangeScreen(_tempCodeElements.IndexOf(codeElement) + 1);
+            // The index follows the commands' order on screen, shifted by one because the empty
+            // placeholder command occupies the first screen.
+            _scrollSnap.ChangeScreen(_codeElementParent.GetComponentsInChildren<LabyrinthCodeElement>().ToList().IndexOf(codeElement) + 1);
             if (needToHighlight)
             {
                 if (_tempCodeElements.Contains(codeElement))
@@ -489,9 +489,9 @@ namespace PrivaVex.Minigames.elbetia.Labyrinth
         {
             _scrollSnap.enabled = true;
             yield return new WaitForEndOfFrame();
-            // Snaps to the newest element after the layout has added it for this frame; snapping
-            // is switched off again so the user can scroll freely.
-            _scrollSnap.ChangeScreen(_tempCodeElements.Count - 1);
+            // Snaps to the newest element after the layout has added it for this frame, one screen
+            // past the placeholder; snapping is switched off again so the user can scroll freely.
+            _scrollSnap.ChangeScreen(_tempCodeElements.Count);
             yield return new WaitForSeconds(0.3f);
             _scrollSnap.enabled = false;
         }

@@ -151,6 +151,8 @@ namespace PrivaVex.Minigames.elbetia.Labyrinth
                     // start and the step is marked as an error.
                     if (nextCell == null)
                     {
+                        // The point added for this step is removed, as for a Do.
+                        _lineRenderer.positionCount -= 1;
                         transform.SetParent(_startParent);
                         transform.localPosition = Vector3.zero;
 

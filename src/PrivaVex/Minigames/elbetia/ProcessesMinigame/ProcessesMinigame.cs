@@ -164,8 +164,8 @@ namespace PrivaVex.Minigames.elbetia.ProcessesMinigame
 
         private void CreateAnswerGroups()
         {
-            // Scene groups are used only on the first build; after that the else branch adds new
-            // groups from each question.
+            // Scene groups are used only on the first build; after that the else branch builds the
+            // groups of each question in place of the previous question's.
             if (_onSceneAnswerGroups.Count != 0 && _groupHolders.Count == 0)
             {
                 _groupHolders.AddRange(_onSceneAnswerGroups);
@@ -177,6 +177,12 @@ namespace PrivaVex.Minigames.elbetia.ProcessesMinigame
             }
             else
             {
+                foreach (var oldGroup in _groupHolders.Where(g => !_onSceneAnswerGroups.Contains(g)).ToList())
+                {
+                    _groupHolders.Remove(oldGroup);
+                    Destroy(oldGroup.gameObject);
+                }
+
                 foreach (var answerGroup in _currentQuestion.AnswerGroups)
                 {
                     var group = Instantiate(_answerGroupPrefab, _answerGroupContainer);

@@ -67,9 +67,9 @@ namespace PrivaVex.Minigames.elbetia.ProcessesProperties
             Vector2 lTo = _selfRectTransform.InverseTransformPoint(to);
 
             // Points are ordered by x so the curve always runs left to right whichever order the
-            // caller gives.
+            // caller gives; at the same x the two ends are still kept apart.
             var leftMostPoint = lFrom.x < lTo.x ? lFrom : lTo;
-            var rightMostPoint = lFrom.x > lTo.x ? lFrom : lTo;
+            var rightMostPoint = lFrom.x < lTo.x ? lTo : lFrom;
             // The symbol sits at this point; with besierCenter 0.5 and ends at x 0 and 200 it
             // lands at x 100.
             Vector2 center = Vector2.Lerp(leftMostPoint, rightMostPoint, besierCenter);
@@ -110,9 +110,10 @@ namespace PrivaVex.Minigames.elbetia.ProcessesProperties
 
         public void Hide()
         {
-            // Killing the fade stops a running DrawLine from making the line visible again after
-            // hiding.
+            // Killing the fades stops a running DrawLine or SetColor from making the line visible
+            // again after hiding.
             _lineTween?.Kill();
+            _colorTween?.Kill();
             var currentColor = _startColor;
             currentColor.a = 0f;
             _lineRenderer.color = currentColor;
