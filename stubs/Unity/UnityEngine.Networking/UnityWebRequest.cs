@@ -70,7 +70,7 @@ namespace UnityEngine.Networking
             }
 
             // Whatever the status, the body is handed on; a request that gets no answer leaves an
-            // empty body, as a failed request does in Unity.
+            // empty body, as a failed request does in Unity. result and error tell how it ended.
             try
             {
                 using var response = Client.Send(_request);
