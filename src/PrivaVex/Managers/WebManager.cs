@@ -200,10 +200,14 @@ namespace PrivaVex.Managers
             request.downloadHandler = new DownloadHandlerBuffer();
 
             yield return request.SendWebRequest();
-            // The body is decoded as UTF-8 and passed on; a failed request passes an empty one.
-            if (request.result != UnityWebRequest.Result.Success)
+            // The body is decoded as UTF-8 and passed on; a failed request is logged and passes an
+            // empty one.
+            var body = string.Empty;
+            if (request.result == UnityWebRequest.Result.Success)
+                body = Encoding.UTF8.GetString(request.downloadHandler.data);
+            else
                 Debug.LogError(url + ": " + request.error);
-            response(request.result == UnityWebRequest.Result.Success ? Encoding.UTF8.GetString(request.downloadHandler.data) : string.Empty);
+            response(body);
         }
 
         private void GetSessionIdFromUrl()
