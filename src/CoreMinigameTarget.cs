@@ -28,7 +28,6 @@ public class CoreMinigameTarget : DragDropTarget
     internal override void OnItemInsertion(DragDropSlot slot)
     {
         base.OnItemInsertion(slot);
-        var manager = (CoreMinigame)dragDropManager;
         var s = (CoreMinigameSlot)slot;
         // The target is connected to the coloured block on every insertion, so the block's mix
         // reflects the inserted piece immediately.

@@ -15,7 +15,7 @@ public class FileSystemSlot : DragDropSlot
         FileSystemSpawn initSpawn)
     {
         dragDropManager = manager;
-        _manager = (FileSystemMinigame)dragDropManager;
+        _manager = manager;
 
         slotId = id;
 

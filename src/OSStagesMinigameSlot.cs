@@ -41,7 +41,7 @@ public class OSStagesMinigameSlot : DragDropSlot
         OSStagesMinigameSpawn initSpawn)
     {
         dragDropManager = manager;
-        _manager = (OsStagesMinigame)dragDropManager;
+        _manager = manager;
 
         slotId = id;
 

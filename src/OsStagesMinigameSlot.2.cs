@@ -16,7 +16,7 @@ public class OsStagesMinigameSlot : DragDropSlot
     public void Init(OsStagesMinigame manager, int id, Sprite image, Color color, Color addColor,  string text, OsStagesMinigameSpawn initSpawn)
     {
         dragDropManager = manager;
-        _manager = (OsStagesMinigame) dragDropManager;
+        _manager = manager;
         slotId = id;
         if (objImage != null)
             objImage.color = color;

@@ -19,7 +19,6 @@ public class OsStagesMinigameTarget : DragDropTarget
     internal override void OnItemInsertion(DragDropSlot slot)
     {
         base.OnItemInsertion(slot);
-        var manager = (OsStagesMinigame) dragDropManager;
     }
 
     internal override void OnItemRemove(DragDropSlot slot)

@@ -45,7 +45,6 @@ public class SortMinigame : DragDropManager
         //Random shuffle
         for (var i = 0; i < spawns.Count; i++)
         {
-            var sp = (SortMinigameSpawn) spawns[i];
             var rnd = Random.Range(i, spawns.Count);
             var temp = spawns[i];
             spawns[i] = spawns[rnd];

@@ -15,7 +15,7 @@ public class SortMinigameSlot : DragDropSlot
     public void Init(SortMinigame manager, int id, Sprite image, string text, SortMinigameSpawn initSpawn)
     {
         dragDropManager = manager;
-        _manager = (SortMinigame) dragDropManager;
+        _manager = manager;
         slotId = id;
         if (objImage != null)
             objImage.sprite = image;

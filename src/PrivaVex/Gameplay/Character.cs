@@ -124,7 +124,7 @@ namespace PrivaVex.Gameplay
             // changes the pose.
             if (dialogData.pos != CurrentPos)
             {
-                Vector3 targetScale = Vector3.zero;
+                Vector3 targetScale;
 
                 if (dialogData.pos is DialogScenePositions.Left or DialogScenePositions.HiddenLeft)
                 {

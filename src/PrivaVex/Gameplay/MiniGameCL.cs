@@ -450,11 +450,8 @@ namespace PrivaVex.Gameplay
         /// </summary>
         private IEnumerator SmoothChangeTutorialPicture(Sprite picture)
         {
-            var currentColor = tutorialImage.color;
-            var previousColor = tutorialImagePrevious.color;
-
-            currentColor = new Color(1f, 1f, 1f, 0f);
-            previousColor = new Color(1f, 1f, 1f, 1f);
+            var currentColor = new Color(1f, 1f, 1f, 0f);
+            var previousColor = Color.white;
             
             tutorialBgHelperBlocker.gameObject.SetActive(true);
             

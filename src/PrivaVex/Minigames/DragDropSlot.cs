@@ -231,9 +231,8 @@ namespace PrivaVex.Minigames
                 if (_animationCoroutine != null)
                     StopCoroutine(_animationCoroutine);
 
-                var targetLocalPos = new Vector3(0f,0f,0f);
                 _animationCoroutine =
-                    StartCoroutine(AnimateWithLerp(targetLocalPos, Vector3.one,
+                    StartCoroutine(AnimateWithLerp(Vector3.zero, Vector3.one,
                         Quaternion.identity, () =>
                         {
                             _objectDragging = false;
@@ -253,9 +252,8 @@ namespace PrivaVex.Minigames
                 if (_animationCoroutine != null)
                     StopCoroutine(_animationCoroutine);
 
-                var targetPos = _initPos;
                 _animationCoroutine =
-                    StartCoroutine(AnimateWithLerp(targetPos, _initScale,
+                    StartCoroutine(AnimateWithLerp(_initPos, _initScale,
                         Quaternion.identity, () =>
                         {
                             _objectDragging = false;

@@ -257,10 +257,9 @@ namespace TALVITOR.Core
             var manager = (PrivaVex.Managers.WebManager)CoreCL.Instance.GetManager(typeof(PrivaVex.Managers.WebManager));
             yield return manager.GetDataFromCl(url, responseText =>
             {
-                var textToSave = responseText;
                 // The deserializer can return null, for example for a "null" body. That case is
                 // handled below.
-                _regions = JsonConvert.DeserializeObject<List<Region>>(textToSave);
+                _regions = JsonConvert.DeserializeObject<List<Region>>(responseText);
             });
             if (_regions != null)
             {
@@ -288,15 +287,13 @@ namespace TALVITOR.Core
             // re-enabled at the end.
             citiesDropdown.interactable = false;
             citiesDropdown.options.Clear();
-            string url = String.Empty;
             // The region id is appended with no separator, so citiesUrl must already end with
             // whatever precedes the id.
-            url = mainUrl + citiesUrl + id;
+            string url = mainUrl + citiesUrl + id;
             var manager = (PrivaVex.Managers.WebManager)CoreCL.Instance.GetManager(typeof(PrivaVex.Managers.WebManager));
             yield return manager.GetDataFromCl(url, responseText =>
             {
-                var textToSave = responseText;
-                _cities = JsonConvert.DeserializeObject<List<City>>(textToSave);
+                _cities = JsonConvert.DeserializeObject<List<City>>(responseText);
             });
             if (_cities != null)
             {
@@ -322,13 +319,11 @@ namespace TALVITOR.Core
         {
             _countries.Clear();
             countriesDropdown.options.Clear();
-            string url = String.Empty;
-            url = mainUrl + countriesUrl;
+            string url = mainUrl + countriesUrl;
             var manager = (PrivaVex.Managers.WebManager)CoreCL.Instance.GetManager(typeof(PrivaVex.Managers.WebManager));
             yield return manager.GetDataFromCl(url, responseText =>
             {
-                var textToSave = responseText;
-                _countries = JsonConvert.DeserializeObject<List<Country>>(textToSave);
+                _countries = JsonConvert.DeserializeObject<List<Country>>(responseText);
             });
             if (_countries != null)
             {

@@ -206,7 +206,7 @@ namespace PrivaVex.Minigames.QuizBase
             if (particle != null)
             {
                 Debug.Log($"IsCorrect: {isCorrect}. Spawn {particle.name}");
-                var par = Instantiate(particle, transform.position, Quaternion.identity, transform.parent);
+                Instantiate(particle, transform.position, Quaternion.identity, transform.parent);
             }
             Destroy(this.gameObject);
         }

@@ -235,8 +235,6 @@ namespace PrivaVex.Minigames.elbetia.Labyrinth
                         failCallback.Invoke();
                         yield break;
                     }
-
-                    prevCell = null;
                 }
 
                 foreach (var element in codeElements)

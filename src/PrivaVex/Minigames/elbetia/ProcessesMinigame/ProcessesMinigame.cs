@@ -42,7 +42,7 @@ namespace PrivaVex.Minigames.elbetia.ProcessesMinigame
             base.Init(md);
             _mgData = (ProcessesData)md;
 
-            _checkAnswerButton.onClick.AddListener(() => base.StartCoroutine(CheckAnswers()));
+            _checkAnswerButton.onClick.AddListener(() => StartCoroutine(CheckAnswers()));
             _checkAnswerButton.interactable = false;
             // Unlike the properties game, the first round starts here in Init, because groups are
             // built for each question.

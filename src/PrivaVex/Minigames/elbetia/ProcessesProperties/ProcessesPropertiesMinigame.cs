@@ -48,7 +48,7 @@ namespace PrivaVex.Minigames.elbetia.ProcessesProperties
             
             CreateAnswerGroups();
 
-            _checkAnswerButton.onClick.AddListener(() => base.StartCoroutine(CheckAnswers()));
+            _checkAnswerButton.onClick.AddListener(() => StartCoroutine(CheckAnswers()));
         }
         
         public override void StartMinigame()
@@ -190,7 +190,7 @@ namespace PrivaVex.Minigames.elbetia.ProcessesProperties
             TurnOnClickBlocker();
             
             RefreshGroups();
-            base.StartCoroutine(HideCheckButton());
+            StartCoroutine(HideCheckButton());
 
             while (NextRoundPresence())
             {
