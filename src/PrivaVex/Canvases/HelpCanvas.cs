@@ -127,7 +127,7 @@ namespace PrivaVex.Canvases
                     minigame.ChangeTutorialPicture(tutorial.image);
                     // slidePanelDown moves the text panel 380 units down, presumably to keep it
                     // off the part of the minigame being explained.
-                    helpTextPanel.anchoredPosition = tutorial.slidePanelDown ? new Vector3(0, -380, 0) : new Vector3(0, 0, 0);
+                    helpTextPanel.anchoredPosition = tutorial.slidePanelDown ? new Vector3(0, -380, 0) : Vector3.zero;
                     // The half-second pause lets the step show before a click can advance it.
                     yield return new WaitForSeconds(0.5f);
                     // skip is reset after the pause, so a click on the previous step or during the

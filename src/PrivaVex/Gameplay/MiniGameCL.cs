@@ -487,7 +487,7 @@ namespace PrivaVex.Gameplay
 
             while (timeElapsed < 2f)
             {
-                currentColor = Color.Lerp(currentColor, new Color(1f, 1f, 1f, 1f),
+                currentColor = Color.Lerp(currentColor, Color.white,
                     timeElapsed * Time.deltaTime * 50f);
                 
                 tutorialImage.color = currentColor;

@@ -33,7 +33,7 @@ namespace PrivaVex.Gameplay
         /// </summary>
         internal void LosePoints(float pointsToLose)
         {
-            if (_currentScore == 1)
+            if (_currentScore == _firstPoint)
                 return;
 
             _slider.value = _currentValue;
@@ -74,7 +74,7 @@ namespace PrivaVex.Gameplay
                 // The 2→1 check runs before the 3→2 check, so one call removes at most one star.
                 // For example, from 3, a loss of 2 rounds to 1 but only the third star disappears
                 // and the score becomes 2.
-                if (roundedValue <= _firstPoint && _currentScore == 2)
+                if (roundedValue <= _firstPoint && _currentScore == _secondPoint)
                 {
                     _starsAnimations[1].Play(StarDisappearAnimaName);
                     _currentScore = _firstPoint;
