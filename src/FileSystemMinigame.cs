@@ -144,12 +144,12 @@ public class FileSystemMinigame : DragDropManager
         {
             if (!_targets[i].HasPieceInserted)
             {
-                var trg = (FileSystemTarget)_targets[i];
-                var target = trg.pairTarget;
+                var target = (FileSystemTarget)_targets[i];
+                var pairTarget = target.pairTarget;
                 var slots = _pieces.FindAll(x => x.slotId == i);
 
-                ManualMovePieceToSlot(slots[0], trg, 0.5f);
-                ManualMovePieceToSlot(slots[1], target, 0.5f);
+                ManualMovePieceToSlot(slots[0], target, 0.5f);
+                ManualMovePieceToSlot(slots[1], pairTarget, 0.5f);
                 yield return new WaitForSeconds(1f);
             }
         }

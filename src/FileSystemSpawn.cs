@@ -7,13 +7,13 @@ using UnityEngine.UI;
 /// </summary>
 public class FileSystemSpawn : DragDropSpawn
 {
-    private FileSystemMinigame _osStagesMinigameManager;
+    private FileSystemMinigame _fileSystemMinigameManager;
     [SerializeField] protected bool isBig = false;
     internal override void Init(DragDropManager manager, int spawnId)
     {
-        _osStagesMinigameManager = (FileSystemMinigame) manager;
+        _fileSystemMinigameManager = (FileSystemMinigame) manager;
 
-        SpawnPiece(_osStagesMinigameManager._fileSystemData, spawnId);
+        SpawnPiece(_fileSystemMinigameManager._fileSystemData, spawnId);
 
         base.Init(manager, spawnId);
     }
@@ -22,13 +22,13 @@ public class FileSystemSpawn : DragDropSpawn
         var piece = Instantiate(!isBig ? data.PiecePrefab : data.PieceBigPrefab, pieceParent);
         var pieceComp = piece.GetComponent<FileSystemSlot>();
         insertedPiece = pieceComp;
-        pieceComp.Init(_osStagesMinigameManager, data.PuzzleBasePieces[id].id, data.PuzzleBasePieces[id].pieceImage,
+        pieceComp.Init(_fileSystemMinigameManager, data.PuzzleBasePieces[id].id, data.PuzzleBasePieces[id].pieceImage,
             data.PuzzleBasePieces[id].color, 
             data.PuzzleBasePieces[id].additionalColor, data.PuzzleBasePieces[id].pieceText, this);
 
         gameObject.SetActive(true);
 
-        _osStagesMinigameManager._pieces.Add(pieceComp);
+        _fileSystemMinigameManager._pieces.Add(pieceComp);
     }
 
     internal void Reset()

@@ -25,10 +25,10 @@ namespace PrivaVex.Commands
                 minigameCanvas.CurrentMinigame.StartMinigame();
                 Continue();
             }
-            else StartCoroutine(WaitForEndOfFrame());
+            else StartCoroutine(WaitForMinigame());
 
             // Local coroutine. It keeps minigameCanvas in scope, so the lookup is not repeated.
-            IEnumerator WaitForEndOfFrame()
+            IEnumerator WaitForMinigame()
             {
                 while (minigameCanvas.CurrentMinigame == null)
                 {

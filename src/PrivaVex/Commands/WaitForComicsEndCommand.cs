@@ -20,9 +20,9 @@ namespace PrivaVex.Commands
             // The scene name is saved here to detect a swap of scene while waiting.
             string comicsSceneName = manager._canvasManager.CurrentActiveClScene.name;
 
-            StartCoroutine(WaitForEndOfFrame());
+            StartCoroutine(WaitForComicsEnd());
 
-            IEnumerator WaitForEndOfFrame()
+            IEnumerator WaitForComicsEnd()
             {
                 // Waits one frame first so activeComics set in this frame is seen.
                 yield return new WaitForEndOfFrame();

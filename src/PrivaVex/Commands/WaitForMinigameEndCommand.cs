@@ -24,10 +24,10 @@ namespace PrivaVex.Commands
             // here.
             if (minigameCanvas.CurrentMinigame != null)
             {
-                StartCoroutine(WaitForEndOfFrame());
+                StartCoroutine(WaitForMinigameEnd());
             }
 
-            IEnumerator WaitForEndOfFrame()
+            IEnumerator WaitForMinigameEnd()
             {
                 // The name is saved here to detect a different minigame later.
                 string minigame = minigameCanvas.CurrentMinigame.name;

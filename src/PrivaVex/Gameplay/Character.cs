@@ -547,9 +547,9 @@ namespace PrivaVex.Gameplay
         {
             if (_activeLocationCharacter != null)
             {
-                // Right means a positive x from GetXPosititon; with no location character the
+                // Right means a positive x from GetXPosition; with no location character the
                 // result is false.
-                return _activeLocationCharacter.GetXPosititon() > 0;
+                return _activeLocationCharacter.GetXPosition() > 0;
             }
 
             return false;

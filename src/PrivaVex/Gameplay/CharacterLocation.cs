@@ -54,38 +54,38 @@ namespace PrivaVex.Gameplay
             //size of whole location
             var locationSize = scene.GetComponent<RectTransform>().sizeDelta;
             //coef for 100 pixels
-            float some_coefX = locationSize.x / VerticalBorder;
-            float some_coefY = locationSize.y / VerticalBorder;
+            float coefX = locationSize.x / VerticalBorder;
+            float coefY = locationSize.y / VerticalBorder;
             var position = new Vector2(
                 transform.localPosition.x,
                 transform.localPosition.y + cameraPivot.transform.localPosition.y);
             // Local positions are measured from the scene centre, so half the size is added to
             // shift them to a 0-based edge. Both branches compute the same value.
-            float someIndex;
+            float fromEdgeX;
             if(position.x > 0)
             {
-                someIndex = position.x + (locationSize.x / 2);
+                fromEdgeX = position.x + (locationSize.x / 2);
             }
             else
             {
-                someIndex = (locationSize.x / 2) + position.x;
+                fromEdgeX = (locationSize.x / 2) + position.x;
             }
-            float someIndexY;
+            float fromEdgeY;
             if(position.y > 0)
             {
-                someIndexY = position.y + (locationSize.y / 2);
+                fromEdgeY = position.y + (locationSize.y / 2);
             }
             else
             {
-                someIndexY = (locationSize.y / 2) + position.y;
+                fromEdgeY = (locationSize.y / 2) + position.y;
             }
             // Dividing by coef and then by 100 is the same as dividing by the full size.
-            float calcX = someIndex / some_coefX / VerticalBorder;
-            float calcY = someIndexY / some_coefY / VerticalBorder;
+            float calcX = fromEdgeX / coefX / VerticalBorder;
+            float calcY = fromEdgeY / coefY / VerticalBorder;
             var pivot = new Vector2(calcX, calcY);
             return pivot;
         }
-        internal float GetXPosititon()
+        internal float GetXPosition()
         {
             return transform.localPosition.x;
         }

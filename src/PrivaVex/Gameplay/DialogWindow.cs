@@ -97,12 +97,12 @@ namespace PrivaVex.Gameplay
                 if (_currentBlock.CommandList[previousIndex] is GoToNextLocationState)
                 {
                     sayCommandIndex = FindPreviousCommandOfType<Say>(previousIndex - 1, _currentBlock.CommandList); //say before command GoToNextLocationAppearance
-                    var x = (GoToNextLocationState)_currentBlock.CommandList[previousIndex];
+                    var stateCommand = (GoToNextLocationState)_currentBlock.CommandList[previousIndex];
                     // For the final state, the previous state is applied directly and the block
                     // restarts at the Say that came before it.
-                    if (x.SceneState.StateId == (int)SceneStateNumber.SceneTheEnd) //last notation on hill
+                    if (stateCommand.SceneState.StateId == (int)SceneStateNumber.SceneTheEnd) //last notation on hill
                     {
-                        CrutchForGoToNextLocationStateCommand(new SceneStateData { SceneType = x.SceneState.SceneType, StateId = (int)SceneStateNumber.HillLastReplic });
+                        CrutchForGoToNextLocationStateCommand(new SceneStateData { SceneType = stateCommand.SceneState.SceneType, StateId = (int)SceneStateNumber.HillLastReplic });
                         _currentBlock.Stop();
                         _currentBlock.StartExecution(sayCommandIndex);
                         return;

@@ -37,7 +37,7 @@ namespace PrivaVex.Managers
             InitializeGame();
         }
 
-        private void InitializeGame() => StartCoroutine(ir());
+        private void InitializeGame() => StartCoroutine(StartGameWhenReady());
 
         /// <summary>
         /// Starts the trainer chosen after the game was ready, as the trainer buttons do.
@@ -161,7 +161,7 @@ namespace PrivaVex.Managers
         /// Waits for the core to be ready before reading the selected class and sending LoadGame,
         /// then collects blocks for the panel.
         /// </summary>
-        private IEnumerator ir()
+        private IEnumerator StartGameWhenReady()
         {
             while (!CoreCL.Instance.GameReady)
                 yield return null;
@@ -182,9 +182,9 @@ namespace PrivaVex.Managers
         /// <param name="onVariableSet">What to do after the varible has been set</param>
         internal void SetFungusVariable(string varName, object value,Action onVariableSet = null)
         {
-            StartCoroutine(iE());
+            StartCoroutine(SetWhenReady());
             
-            IEnumerator iE()
+            IEnumerator SetWhenReady()
             {
                 yield return WaitForGameReady();
                 mainFlowchart.GetVariable(varName).Apply(SetOperator.Assign,value);
@@ -209,9 +209,9 @@ namespace PrivaVex.Managers
         /// </summary>
         internal void SendFungusMessage(string message)
         {
-            StartCoroutine(iE());
+            StartCoroutine(SendWhenReady());
             
-            IEnumerator iE()
+            IEnumerator SendWhenReady()
             {
                 yield return WaitForGameReady();
                 mainFlowchart.SendFungusMessage(message);

@@ -335,10 +335,10 @@ namespace TALVITOR.Core
                 _countries = new List<Country>();
             }
 
-            foreach (var city in _countries)
+            foreach (var country in _countries)
             {
                 var newOption = new TMP_Dropdown.OptionData();
-                newOption.text = city.name;
+                newOption.text = country.name;
                 countriesDropdown.options.Add(newOption);
             }
         }

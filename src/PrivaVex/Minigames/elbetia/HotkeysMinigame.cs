@@ -427,12 +427,12 @@ namespace PrivaVex.Minigames.elbetia
             // object is gone. The IsActive check stops repeat destroys.
             while (bubble != null)
             {
-                var mousPoint = new Vector3(
+                var screenCenter = new Vector3(
                     Screen.width / 2,
                     Screen.height / 2, 
                     Camera.main.nearClipPlane
                 );
-                var finishPoint = Camera.main.ScreenToWorldPoint(mousPoint);
+                var finishPoint = Camera.main.ScreenToWorldPoint(screenCenter);
 
                 if (bubble.transform.position.y >= finishPoint.y)
                 {

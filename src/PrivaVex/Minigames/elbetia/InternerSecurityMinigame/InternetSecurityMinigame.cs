@@ -195,7 +195,7 @@ namespace PrivaVex.Minigames.elbetia.InternerSecurityMinigame
             if (comment != string.Empty)
             {
                 string[] commentSubstrings = comment.Split('&');
-                void ShowComment(int index = 0)
+                void ShowCommentPage(int index = 0)
                 {
                     _textPopupWindow.SetContent(string.Empty, commentSubstrings[index]);
                     if (index == commentSubstrings.Length - 1)
@@ -204,10 +204,10 @@ namespace PrivaVex.Minigames.elbetia.InternerSecurityMinigame
                     }
                     else
                     {
-                        _textPopupWindow.ShowAndWait(() => ShowComment(index + 1));
+                        _textPopupWindow.ShowAndWait(() => ShowCommentPage(index + 1));
                     }
                 }
-                ShowComment();
+                ShowCommentPage();
             }
             else
             {

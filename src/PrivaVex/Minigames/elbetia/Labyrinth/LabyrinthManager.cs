@@ -70,14 +70,14 @@ namespace PrivaVex.Minigames.elbetia.Labyrinth
             // GetCellPositionByIndex to give the right coordinates.
             for (var i = 0; i < _grid.GetComponentsInChildren<LabyrinthCell>().Length; i++)
             {
-                var l_cell = _grid.GetComponentsInChildren<LabyrinthCell>()[i];
-                _cells.Add(l_cell);
-                l_cell.InitCell(GetCellPositionByIndex(i));
+                var cell = _grid.GetComponentsInChildren<LabyrinthCell>()[i];
+                _cells.Add(cell);
+                cell.InitCell(GetCellPositionByIndex(i));
                 // If several start cells exist, the last one found wins; SpawnPlayer only logs
                 // that case.
-                if (l_cell.GetCellType().Equals(CellType.Start))
+                if (cell.GetCellType().Equals(CellType.Start))
                 {
-                    _startCell = l_cell;
+                    _startCell = cell;
                 }
             }
 
@@ -92,10 +92,10 @@ namespace PrivaVex.Minigames.elbetia.Labyrinth
             _mainParentAnimation.Play("MainParentShowAnimation");
             // The previous path is drawn only after the show animation ends, because the path
             // point positions are not final while it plays.
-            StartCoroutine(Delay());
+            StartCoroutine(DrawPrevPathAfterShow());
         }
 
-        IEnumerator Delay()
+        IEnumerator DrawPrevPathAfterShow()
         {
             var animationLength = _mainParentAnimation.GetClip("MainParentShowAnimation").length;
             yield return new WaitForSeconds(animationLength + 0.01f);
@@ -107,10 +107,10 @@ namespace PrivaVex.Minigames.elbetia.Labyrinth
 
         private void OnScreenOrientationChanged(ScreenOrientation orientation)
         {
-            StartCoroutine(Delay1());
+            StartCoroutine(RedrawPrevPathAfterLayout());
         }
 
-        IEnumerator Delay1()
+        IEnumerator RedrawPrevPathAfterLayout()
         {
             // Waits briefly so the layout can rebuild for the new orientation before the line
             // points are read.
@@ -198,31 +198,31 @@ namespace PrivaVex.Minigames.elbetia.Labyrinth
             {
                 // Button order in the inspector decides the command: Up, Right, Down, Left, then
                 // Do; any extra button falls back to Up.
-                var dirrection = Direction.Up;
+                var direction = Direction.Up;
                 if (i == 0)
                 {
-                    dirrection = Direction.Up;
+                    direction = Direction.Up;
                 }
                 else if (i == 1)
                 {
-                    dirrection = Direction.Right;
+                    direction = Direction.Right;
                 }
                 else if (i == 2)
                 {
-                    dirrection = Direction.Down;
+                    direction = Direction.Down;
                 }
                 else if (i == 3)
                 {
-                    dirrection = Direction.Left;
+                    direction = Direction.Left;
                 }
                 else if (i == 4)
                 {
-                    dirrection = Direction.Do;
+                    direction = Direction.Do;
                 }
 
                 // Each iteration declares its own variable, so every lambda keeps its own
                 // direction.
-                directionButtons[i].onClick.AddListener(() => ClickDirectionButton(dirrection));
+                directionButtons[i].onClick.AddListener(() => ClickDirectionButton(direction));
             }
         }
 
