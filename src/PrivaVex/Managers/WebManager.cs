@@ -66,13 +66,13 @@ namespace PrivaVex.Managers
             }
         }
 
-        internal IEnumerator RegistrationRequest(RegistrationWebhookForm _registrstionForm, Action onComplete)
+        internal IEnumerator RegistrationRequest(RegistrationWebhookForm registrationForm, Action onComplete)
         {
             // Cleared first so anyone waiting on this request blocks until the new session id is
             // stored.
             _registrationComplete = false;
             string url = "https://lessons.example/api/v1/save-questionary";
-            string json = JsonUtility.ToJson(_registrstionForm);
+            string json = JsonUtility.ToJson(registrationForm);
             byte[] jsonToSend = Encoding.UTF8.GetBytes(json);
             UnityWebRequest request = new UnityWebRequest(url, "POST");
             request.downloadHandler = new DownloadHandlerBuffer();
@@ -91,7 +91,7 @@ namespace PrivaVex.Managers
             _clWebhookFormRequest.session_id = SessionID;
             // Trainer ids 89, 90 and 91 set the trainer name; any other id keeps the name from
             // Init or StartWebLogic.
-            switch (_registrstionForm.id_trainer)
+            switch (registrationForm.id_trainer)
             {
                 case 89:
                     _clWebhookFormRequest.trainer_name = "junior";

@@ -11,7 +11,7 @@ namespace PrivaVex.Minigames
         [SerializeField] internal Transform pieceParent;
         [Range(0, 30)] [SerializeField] internal int spawnSlotId;
         internal DragDropSlot insertedPiece;
-        protected Coroutine AnimationCoorutine;
+        protected Coroutine AnimationCoroutine;
 
         internal virtual void Init(DragDropManager manager, int spawnId)
         {

@@ -32,7 +32,7 @@ namespace PrivaVex.Minigames
         protected bool HadPiece = false;
         protected float _rotationZ = 0;
 
-        protected Coroutine AnimationCoorutine;
+        protected Coroutine AnimationCoroutine;
         protected bool _inHighlight = false;
 
         /// <summary>
@@ -45,15 +45,15 @@ namespace PrivaVex.Minigames
             Data = data;
             dragDropManager = manager;
 
-            SetImageTransperent(_rightImage);
-            SetImageTransperent(_wrongImage);
-            SetImageTransperent(_outline);
+            SetImageTransparent(_rightImage);
+            SetImageTransparent(_wrongImage);
+            SetImageTransparent(_outline);
 
             _rightImage?.gameObject.SetActive(true);
             _wrongImage?.gameObject.SetActive(true);
             _outline?.gameObject.SetActive(true);
         }
-        private void SetImageTransperent(Image img)
+        private void SetImageTransparent(Image img)
         {
             if (img == null)
                 return;
@@ -234,8 +234,8 @@ namespace PrivaVex.Minigames
             InsertedPiece = null;
             HasPieceInserted = false;
 
-            SetImageTransperent(_rightImage);
-            SetImageTransperent(_wrongImage);
+            SetImageTransparent(_rightImage);
+            SetImageTransparent(_wrongImage);
 
             dragDropManager.DispatchSlotChanged();
         }

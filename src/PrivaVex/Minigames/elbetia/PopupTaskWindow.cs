@@ -44,8 +44,8 @@ namespace PrivaVex.Minigames.elbetia
         {
             _callback = onClose;
             _animation.Play(OPEN_ANIM);
-            float openAnimLenght = _animation.GetClip(OPEN_ANIM).length;
-            StartCoroutine(Wait(openAnimLenght + waitTime, Hide));
+            float openAnimLength = _animation.GetClip(OPEN_ANIM).length;
+            StartCoroutine(Wait(openAnimLength + waitTime, Hide));
         }
 
         private IEnumerator Wait(float duration, Action callback)
@@ -60,9 +60,9 @@ namespace PrivaVex.Minigames.elbetia
         private void Hide()
         {
             _continueButton.onClick.RemoveAllListeners();
-            float closeAnimLenght = _animation.GetClip(CLOSE_ANIM).length;
+            float closeAnimLength = _animation.GetClip(CLOSE_ANIM).length;
             _animation.Play(CLOSE_ANIM);
-            StartCoroutine(Wait(closeAnimLenght, _callback));
+            StartCoroutine(Wait(closeAnimLength, _callback));
         }
     }
 }

@@ -53,15 +53,15 @@ namespace PrivaVex.Minigames.elbetia.ProcessesProperties
         }
 
         /// <summary>
-        /// Draws a Besier-line or line
+        /// Draws a Bezier line or line
         /// </summary>
         /// <param name="from">Start point in worldspace</param>
         /// <param name="to">End point in worldspace</param>
-        /// <param name="besier">False to draw normal line</param>
-        public void DrawLine(Vector3 from, Vector3 to, bool besier = true, float besierCenter = 0.5f)
+        /// <param name="bezier">False to draw normal line</param>
+        public void DrawLine(Vector3 from, Vector3 to, bool bezier = true, float bezierCenter = 0.5f)
         {
             // Values outside 0..1 would push the bend points past the ends of the line.
-            besierCenter = Mathf.Clamp01(besierCenter);
+            bezierCenter = Mathf.Clamp01(bezierCenter);
 
             Vector2 lFrom = _selfRectTransform.InverseTransformPoint(from);
             Vector2 lTo = _selfRectTransform.InverseTransformPoint(to);
@@ -70,9 +70,9 @@ namespace PrivaVex.Minigames.elbetia.ProcessesProperties
             // caller gives; at the same x the two ends are still kept apart.
             var leftMostPoint = lFrom.x < lTo.x ? lFrom : lTo;
             var rightMostPoint = lFrom.x < lTo.x ? lTo : lFrom;
-            // The symbol sits at this point; with besierCenter 0.5 and ends at x 0 and 200 it
+            // The symbol sits at this point; with bezierCenter 0.5 and ends at x 0 and 200 it
             // lands at x 100.
-            Vector2 center = Vector2.Lerp(leftMostPoint, rightMostPoint, besierCenter);
+            Vector2 center = Vector2.Lerp(leftMostPoint, rightMostPoint, bezierCenter);
 
             _rightImage.transform.localPosition = center;
             _wrongImage.transform.localPosition = center;
@@ -81,14 +81,14 @@ namespace PrivaVex.Minigames.elbetia.ProcessesProperties
             float magnitude = Vector2.Distance(lFrom, lTo);
             var points = new System.Collections.Generic.List<Vector2>();
 
-            if (besier)
+            if (bezier)
             {
                 points.Add(leftMostPoint);
                 // The control points are offset horizontally by a share of the full distance, so
                 // the curve leaves and enters each end flat; with distance 200 and centre 0.4 they
                 // sit 80 to the right of the left end and 120 to the left of the right end.
-                points.Add(new Vector2(leftMostPoint.x + magnitude * besierCenter, leftMostPoint.y));
-                points.Add(new Vector2(rightMostPoint.x - magnitude * (1.0f - besierCenter), rightMostPoint.y));
+                points.Add(new Vector2(leftMostPoint.x + magnitude * bezierCenter, leftMostPoint.y));
+                points.Add(new Vector2(rightMostPoint.x - magnitude * (1.0f - bezierCenter), rightMostPoint.y));
                 points.Add(rightMostPoint);
             }
             else

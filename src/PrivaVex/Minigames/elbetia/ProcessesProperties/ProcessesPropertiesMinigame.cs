@@ -109,7 +109,7 @@ namespace PrivaVex.Minigames.elbetia.ProcessesProperties
 
             _checkAnswerButton.interactable = false; 
             
-            bool currectAnswers = true;
+            bool correctAnswers = true;
             foreach (var buttonHolder in _groupHolders)
             {
                 // This expects every group to have a selection; DrawChain turns the check button
@@ -122,13 +122,13 @@ namespace PrivaVex.Minigames.elbetia.ProcessesProperties
                     // The flag is kept across rounds and read in EndMinigame to decide whether the
                     // attempt failed.
                     ThereIsWrongAnswers = true;
-                    currectAnswers = false;
+                    correctAnswers = false;
                 }
             }
 
-            var outlineColor = currectAnswers ? _mgData.RightOutlineColor : _mgData.WrongOutlineColor;
+            var outlineColor = correctAnswers ? _mgData.RightOutlineColor : _mgData.WrongOutlineColor;
             _chainDrawer.SetColor(outlineColor);
-            _chainDrawer.ShowSymbol(currectAnswers);
+            _chainDrawer.ShowSymbol(correctAnswers);
             
             yield return new WaitForSeconds(2f);
             
