@@ -20,8 +20,8 @@ public class CoreMinigameColoredBlock : MonoBehaviour
         var mixedColor = Color.white;
 
         // The mix is applied in list order starting from white; with blendWeight 1 the last
-        // connected target's colour wins outright, and with 0.5 red then blue gives (0.5,0.5,1)
-        // then (0.25,0.25,1) after mixing blue into (0.75,0.5,0.5)... order therefore matters.
+        // connected target's colour wins outright, and with 0.5 red then blue gives (1,0.5,0.5)
+        // and then (0.5,0.25,0.75), so the order matters.
         foreach (var connectedTarget in _connectedTargets)
         {
             mixedColor = WeightedMix(mixedColor, connectedTarget.GetColor(), blendWeight);

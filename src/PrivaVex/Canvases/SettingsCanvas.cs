@@ -9,12 +9,12 @@ using Fungus;
 
 namespace PrivaVex.Canvases
 {
-	public class SettingsCanvas : CanvasCL // “ентр настроек√— 
+	public class SettingsCanvas : CanvasCL // Центр настроек
 	{
 		[SerializeField] private Button[] settingsButton; // кнопка на которую можно нажать чтобы открыть или закрыть меню настроек
-		[SerializeField] private Animation _animation; // анимаци€ дл€ нажатой кнопки
-		[SerializeField] private string openAnimation; // анимаци€ на открытие меню
-		[SerializeField] private string closeAnimation; // анимаци€ на закрытие меню
+		[SerializeField] private Animation _animation; // анимация для нажатой кнопки
+		[SerializeField] private string openAnimation; // анимация на открытие меню
+		[SerializeField] private string closeAnimation; // анимация на закрытие меню
 		[SerializeField] private Button restartButton; // начать трену
 		[SerializeField] private Button helpButton; // помогите
 		[SerializeField] private Button helpDialogButton; // помогите диалог
@@ -35,7 +35,7 @@ namespace PrivaVex.Canvases
         internal override IEnumerator Init()
 		{
 			// Several buttons can open or close the menu; empty slots in the array are skipped.
-			foreach (var btn in settingsButton) // ѕривызывание событи€
+			foreach (var btn in settingsButton) // Привызывание события
 			{
 				if (btn != null) btn.onClick.AddListener(SwitchSettings);	
 			}
@@ -52,7 +52,7 @@ namespace PrivaVex.Canvases
 			yield return base.Init();
 		}
 
-		private void SwitchSettings() //  нопка срабатывает и запускает анимацию
+		private void SwitchSettings() // Кнопка срабатывает и запускает анимацию
 		{
 			var mainCanvasManager = (MainCanvasManager) CoreCL.Instance.GetManager(typeof(MainCanvasManager));
 			// Restart is enabled only while a minigame is active; this is rechecked every time the
@@ -69,7 +69,7 @@ namespace PrivaVex.Canvases
 			_source.volume = value;
 		}
 
-		private void RestartLevel() // ѕерезапуск сцены
+		private void RestartLevel() // Перезапуск сцены
 		{
 			var gm = (GameManager) CoreCL.Instance.GetManager(typeof(GameManager));
 		    // SwitchSettings is passed as the callback so the menu toggles back, closing it after
